@@ -1,4 +1,3 @@
-using SpriteWok;
 using System;
 using UnityEngine;
 

@@ -87,7 +87,7 @@ public class AnimatedElement : Element
 		return this;
 	}
 	
-	public AnimatedElement animate( string pAnimation, int pLayer, float pNormalizedTime)
+	public AnimatedElement animate( string pAnimation, int pLayer, float pNormalizedTime = 0f)
 	{
 		_currentClip = pAnimation;
 		_animator.Play( pAnimation, pLayer, pNormalizedTime);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Mimetia.DataTypes;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.Linq;
 using UnityEngine;
-using Mimetia.DataTypes;
 
 public class CardDatabaseXMLImporter
 {

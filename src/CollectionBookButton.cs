@@ -1,5 +1,3 @@
-using SyveLorLib;
-using SyveLorLib.Utils;
 using UnityEngine;
 
 /// <summary>

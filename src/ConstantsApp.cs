@@ -49,6 +49,7 @@ public class ConstantsApp {
 	public const string EVENT_CREATE_NOTIFICATION = "event_create_notification";
 
 	public const string EVENT_ENABLE_INPUT_MENU = "event_enable_input_menu";
+	public const string SORTING_LAYER_TIMER_BAR = "TimerBar";
 	
 	// BOOLEANS
 	public const string BOOL_STATIC_MODE = "bool_static_mode";

@@ -1,8 +1,5 @@
 using System;
-using SyveLorLib;
-using SyveLorLib.Utils;
 using UnityEngine;
-using SyveLorAPI;
 
 /// <summary>
 /// Daily reward button that slides in from off screen when a daily is available, rings an alarm if

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Wordifier;
 
 public class DoTheSponge : Game
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Wordifier;
 
 public class DontGetPopped : Game
 {

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using RalnoTecFramework;
-using RalnoTecFramework.Tween;
 
 /// <summary>
 /// Tire-pump mini-game: pressing draws air in, releasing pushes it into the tire, and the tire

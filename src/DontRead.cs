@@ -1,4 +1,3 @@
-using RalnoTecFramework;
 
 public class DontRead : Game
 {

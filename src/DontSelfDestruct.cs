@@ -1,5 +1,3 @@
-using RalnoTecFramework;
-using RalnoTecFramework.Display;
 
 public class DontSelfDestruct : Game
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RalnoTecFramework;
 
 public class DontTouchHooks : Game
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using WMBean;
-using WMTween;
 
 /// <summary>
 /// A "don't touch" microgame: the player wins by not tapping while jellyfish drift by; any tap

@@ -1,6 +1,4 @@
 using UnityEngine;
-using WMBean;
-using WMTween;
 
 /// <summary>
 /// A "don't touch" microgame: any input at all loses, and there is no exempt corner zone.

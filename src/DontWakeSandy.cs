@@ -1,6 +1,4 @@
 using UnityEngine;
-using WMBean;
-using WMTween;
 
 /// <summary>
 /// A "don't touch" microgame: Sandy sleeps while the two walkers pace past, and any tap outside the

@@ -1,6 +1,4 @@
 using System;
-using SyveLorLib;
-using SyveLorLib.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -228,12 +228,12 @@ public class LanguageManager {
     /// Throws if the id or the current language is missing; getLocalizedElement falls back for an
     /// unknown id, this does not.
     /// </summary>
-    public string get(string id, object[] format = null) {
+    public string get(string id, params object[] format) {
         Translation translation = _translations [id];
-        return (format != null) ? string.Format (translation.values [_language].text, format) : translation.values [_language].text;
+        return (format != null && format.Length > 0) ? string.Format (translation.values [_language].text, format) : translation.values [_language].text;
     }
 
-    public TextElement getLocalizedElement(string id, float x = 0f, float y = 0f, float z = 0f, object[] format = null, float lineSpacing = 0) {
+    public TextElement getLocalizedElement(string id, float x = 0f, float y = 0f, float z = 0f, object[] format = null, float lineSpacing = 0, bool wrap = true) {
         // Unknown ids show the "other.missingText" entry, which must therefore exist in the data.
         if(!_translations.ContainsKey(id)) {
             id = "other.missingText";
@@ -249,7 +249,7 @@ public class LanguageManager {
                                                    "anchor", TextAnchor.MiddleCenter, "lineSpacing", lineSpacing);
 
         // A wrap of 0, also the value when the attribute is absent, keeps the text unwrapped.
-        if (value.wrap != 0) {
+        if (wrap && value.wrap != 0) {
             textElement.setWordWrapWidth (value.wrap);
         }
         return textElement;

@@ -16,6 +16,7 @@ public class Main : MonoBehaviour {
 	private static bool _isPaused;
 	public static bool isPaused { get { return _isPaused; } }
 	private static float _timeScale = 1f;
+	public static int GAME_SPEED = 1;	// pitch of ScreenSplash's sounds (an int: its _playVOClip takes an int pitch)
 	public static float timeScale { get { return _timeScale; } }
 	/// <summary>
 	/// One flag per PauseCases value, indexed by the enum's int value. Every PauseCases value used
@@ -884,7 +885,7 @@ public class Main : MonoBehaviour {
 		_isPaused = false;
 	}
 
-	public static void unpause(PauseCases[] pPauseCases) {
+	public static void unpause(params PauseCases[] pPauseCases) {
 		RalnoTec.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects("event_unpause", "pauseCases", pPauseCases));
 	}
 	#endregion

@@ -80,9 +80,9 @@ public class MakePatSmart : Game
 		return won;		
 	}
 	
-	public override void onEvent (Game.INPUT_TYPE pInput, Game.INPUT_PHASE pPhase, WMPointer pPointer)
+	public override void onEvent (INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer)
 	{
-		if(!pInput.Equals(Game.INPUT_TYPE.INPUT_MOUSE) || isFinished())
+		if(!pInput.Equals(INPUT_TYPE.INPUT_MOUSE) || isFinished())
 			return;
 		_pointer = ViewManager.instance.worldCamera.screenToWorldPoint( pPointer.currentPos.x, pPointer.currentPos.y, _rootTransform.position.z);
        	

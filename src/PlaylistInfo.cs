@@ -9,7 +9,7 @@ public class PlaylistInfo : CardInfo
 
     int _timesPlayed;
 
-    public PlaylistInfo(string[] pGameClassNames, string pTitle) : base(null, pTitle, string.Empty, string.Empty, false)
+    public PlaylistInfo(string[] pGameClassNames, string pTitle = null) : base(null, pTitle, string.Empty, string.Empty, false)
     {
         _gameClassNames = pGameClassNames;
     }

@@ -213,10 +213,10 @@ public class ReelItIn : Game
     override public void onUpdate(float dt)
     {
         // debug dump
-        RalnoTec.instance.setObject("object_game_info", 
+        RalnoTec.instance.setObject("object_game_info", new string[] {
             "game #019",
             "to catch: " + _caught,
-            "catching: " + _catching);
+            "catching: " + _catching});
 
         Debug.Log (_stateGame);
         // are you playing?

@@ -201,7 +201,7 @@ public class RideTheHooks : Game {
         // Only pointer input counts: a drag with the button held. Up events, moves without a
         // press, press phases other than move, and anything after the game is finished are all
         // dropped.
-        if (!pInput.Equals(Game.INPUT_TYPE.INPUT_MOUSE) || (pPhase.Equals(Game.INPUT_PHASE.MOVE) && !pPointer.down) || pPhase.Equals(Game.INPUT_PHASE.UP) || (pPointer.down && !pPhase.Equals(Game.INPUT_PHASE.MOVE) || isFinished()))
+        if (!pInput.Equals(INPUT_TYPE.INPUT_MOUSE) || (pPhase.Equals(INPUT_PHASE.MOVE) && !pPointer.down) || pPhase.Equals(INPUT_PHASE.UP) || (pPointer.down && !pPhase.Equals(INPUT_PHASE.MOVE) || isFinished()))
         {
             return;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using WMUtilsLib;
 using Soomla.Store;
 
 

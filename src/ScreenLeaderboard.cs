@@ -101,16 +101,16 @@ public class ScreenLeaderboard : ScreenBase {
 	}
 
 //-------------------------------------------------------------------------------------------------
-	override protected void _onEventInput( RalnoTec.INPUT_TYPE pInput, RalnoTec.INPUT_PHASE pPhase, WMPointer pPointer ) {
+	override protected void _onEventInput( INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer ) {
 		if ( _isOnTop == false || _inputEnabled == false )
 			return;
 
 		switch ( _state ) {
 			case SCREEN_STATE.OPEN:
 				switch ( pInput ) {
-					case RalnoTec.INPUT_TYPE.INPUT_ESCAPE:
+					case INPUT_TYPE.INPUT_ESCAPE:
 						// Only the DOWN phase is acted on, so one escape press closes once.
-						if ( pPhase.Equals( RalnoTec.INPUT_PHASE.DOWN ) ) {
+						if ( pPhase.Equals( INPUT_PHASE.DOWN ) ) {
 							_menu.handleInput( pInput, pPhase, pPointer );
 						}
 

@@ -78,9 +78,9 @@ public class ScreenMenuConfirm : ScreenBase {
 	}
 
 //-------------------------------------------------------------------------------------------------
-	override protected void _onEventInput( RalnoTec.INPUT_TYPE pInput, RalnoTec.INPUT_PHASE pPhase, WMPointer pPointer ) {
+	override protected void _onEventInput( INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer ) {
 		// Escape closes.
-		if ( RalnoTec.instance.input.getInputFresh( RalnoTec.INPUT_TYPE.INPUT_ESCAPE ) && _isOnTop ) {
+		if ( RalnoTec.instance.input.getInputFresh( INPUT_TYPE.INPUT_ESCAPE ) && _isOnTop ) {
 			// Escape takes the No path, so escape can close this prompt but never quit the game.
 			_onButtonNoClick( null );
 		}

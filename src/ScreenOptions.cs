@@ -288,15 +288,15 @@ public class ScreenOptions : ScreenBase {
 	}
 
 //-------------------------------------------------------------------------------------------------
-	override protected void _onEventInput( RalnoTec.INPUT_TYPE pInput, RalnoTec.INPUT_PHASE pPhase, WMPointer pPointer ) {
+	override protected void _onEventInput( INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer ) {
 		if ( _isOnTop == false )
 			return;
 
 		switch ( _state ) {
 			case SCREEN_STATE.OPEN:
 				switch ( pInput ) {
-					case RalnoTec.INPUT_TYPE.INPUT_ESCAPE:
-						if ( pPhase.Equals( RalnoTec.INPUT_PHASE.DOWN ) ) {
+					case INPUT_TYPE.INPUT_ESCAPE:
+						if ( pPhase.Equals( INPUT_PHASE.DOWN ) ) {
 							if ( _menu != null ) {
 								// If the menu handles the escape itself, the screen must not close
 								// as well.

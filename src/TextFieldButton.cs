@@ -3,7 +3,7 @@
 /// </summary>
 public class TextFieldButton : ButtonBase {
 	
-	public TextFieldButton(WMTween pTween, params object[] pParams) : base(pTween, pParams) {
+	public TextFieldButton(WMTweener pTween, params object[] pParams) : base(pTween, pParams) {
 
 	}
 	

@@ -1,4 +1,3 @@
-using SimpleJSON;
 
 /// <summary>
 /// A collectible token that bounces inside the view and bursts when tapped, adding one to the

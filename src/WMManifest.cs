@@ -16,4 +16,20 @@ public partial class WMManifest
     /// </summary>
     private Dictionary<FONT, String> _fonts;     // Holds the file used by the font id
     private Dictionary<String, String> _sounds;  // Holds the path for sounds to be played
+
+	/// <summary>
+	/// Maps are exposed by reference, so callers can edit them; they stay null unless set elsewhere
+	/// in the class.
+	/// </summary>
+	public Dictionary<string, string> paths {
+		get { return this._paths; }
+	}
+	
+	public Dictionary<FONT, string> fonts {
+		get { return this._fonts; }
+	}
+
+	public Dictionary<string, string> sound {
+		get { return this._sounds; }
+	}
 }

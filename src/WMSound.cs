@@ -71,7 +71,7 @@ public class WMSound
     /// if popup is opened and then loading is called, audio continues through
     /// the game but it will stay off until another call turns it on.
     /// </summary>
-    public bool activate(SoundActiveCases[] pSoundActiveCases)
+    public bool activate(params SoundActiveCases[] pSoundActiveCases)
     {
         if (_object == null)
         {

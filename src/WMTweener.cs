@@ -14,6 +14,7 @@ public class WMTweener
 		//dynamic id increment for timer threads
 		private int _nullInc;
 		
+		public static class TWEEN_METHOD { public const string def = "def"; }	// thread names
 		//creates an empty Tweener object and storage record for targets
 		public WMTweener()
 		{

@@ -1,0 +1,10 @@
+/// <summary>
+/// Daily reward level, raised None to Bronze to Silver to Gold.
+/// </summary>
+public enum DailyState
+{
+	None,
+	Bronze,
+	Silver,
+	Gold
+}

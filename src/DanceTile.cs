@@ -1,0 +1,8 @@
+/// <summary>
+/// One floor tile of DoTheSponge.
+/// </summary>
+public struct DanceTile
+{
+	public UnityEngine.Vector3 location;
+	public string assetTile;
+}

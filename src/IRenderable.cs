@@ -1,0 +1,9 @@
+/// <summary>
+/// Something drawn at a render depth (GameElement).
+/// </summary>
+public interface IRenderable
+{
+	int depth { get; }
+	int getRenderDepth();
+	int setRenderDepth(int pDepth);
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// How a game is played; read by name from the games data file, and the name is also the gesture
+/// clip the interstitial shows.
+/// </summary>
+public enum MECHANIC
+{
+	Drag_Down,
+	Stop,
+	Tilt_Directions,
+	Tilt_Slow,
+	Tilt_Vigorous,
+	Shake_Vigorous
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MathUtils
+{
+	public const float TWO_PI = Mathf.PI * 2f;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of screen transition.
+/// </summary>
+public enum TransitionType
+{
+	White
+}

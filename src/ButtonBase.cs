@@ -9,12 +9,12 @@ using UnityEngine;
 public class ButtonBase : Element
 {
 	// Dispatched on the button's dispatcher when it is pressed.
-	public static string DOWN = "solterexBtnDown";
+	public const string DOWN = "solterexBtnDown";
 	
 	private const string _EVENT_CLICK = "solterexBtnClick";
 	private const string _SOUND_CLICK = "SingleCardFlick";
-	// Unity's built-in "UI" layer, drawn by the UI camera; every other layer is drawn by the world camera.
-	private const int _LAYER_UI = 5;
+	// Screens are parented under the object with this tag and drawn by the UI camera; the rest by the world camera.
+	private const string _TAG_UI_CONTENT = "UIContent";
 	
 	protected	WMTweener				_tween;
 	
@@ -222,11 +222,20 @@ public class ButtonBase : Element
 	// The pointer (screen pixels, y down) on the plane of the camera that draws this button.
 	private Vector3 _pointerInWorld( WMPointer pPointer )
 	{
-		WMCamera camera = ( _root.layer == _LAYER_UI ) ? ViewManager.instance.uiCamera : ViewManager.instance.worldCamera;
+		WMCamera camera = _isUnderUIContent() ? ViewManager.instance.uiCamera : ViewManager.instance.worldCamera;
 		if ( camera == null ) camera = ViewManager.instance.uiCamera ?? ViewManager.instance.worldCamera;
 		if ( camera == null || pPointer == null ) return new Vector3( float.NaN, float.NaN, 0f );
 		
 		return camera.camera.ScreenToWorldPoint( new Vector3( pPointer.currentPos.x, ConstantsApp.STAGE_HEIGHT - pPointer.currentPos.y, 0f ) );
+	}
+	
+	private bool _isUnderUIContent()
+	{
+		for ( Transform t = _rootTransform; t != null; t = t.parent )
+		{
+			if ( t.gameObject.tag == _TAG_UI_CONTENT ) return true;
+		}
+		return false;
 	}
 	
 	// pPoint is in world space (y up).

@@ -1,10 +1,9 @@
 /// <summary>
-/// WMInput sends DOWN, MOVE and UP. PHASE_UP is only tested for by ScreenSplash and is never sent.
+/// The phase of an input as WMInput sends it.
 /// </summary>
 public enum INPUT_PHASE
 {
 	DOWN,
 	MOVE,
-	UP,
-	PHASE_UP
+	UP
 }

@@ -9,5 +9,15 @@ public enum MECHANIC
 	Tilt_Directions,
 	Tilt_Slow,
 	Tilt_Vigorous,
-	Shake_Vigorous
+	Shake_Vigorous,
+	Tap,
+	Tap_Vigorous,
+	Swipe,
+	Swipe_Left,
+	Swipe_UP,
+	Swipe_DOWN,
+	Rub,
+	Hold,
+	Drag,
+	Circle
 }

@@ -1054,7 +1054,7 @@ public class ScreenSplash : ScreenBase {
 				switch (pInput)	{
 					case INPUT_TYPE.INPUT_ESCAPE:
 						switch (pPhase) {
-							case INPUT_PHASE.PHASE_UP:
+							case INPUT_PHASE.UP:
 								// Escape closes the first-launch notice first, then the policy
 								// menu, and only offers to quit when neither takes the input.
 								if (_iapNotification != null && _iapNotification.handleInput(pInput, pPhase, pPointer)) return;

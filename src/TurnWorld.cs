@@ -27,7 +27,7 @@ public class TurnWorld : Game
 
 	public override void onUpdate(float dt)
 	{
-		RalnoTec.instance.setObject("object_game_info", new string[] { "game #095", "turned: " + (int)_turned });
+		RalnoTec.instance.setObject("object_game_info", new string[] { "game #125", "turned: " + (int)_turned });
 
 		switch (_stateGame)
 		{

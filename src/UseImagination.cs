@@ -22,7 +22,7 @@ public class UseImagination : Game
 
 	public override void onUpdate(float dt)
 	{
-		RalnoTec.instance.setObject("object_game_info", new string[] { "game #096", "taps to win: " + _tapsToWin });
+		RalnoTec.instance.setObject("object_game_info", new string[] { "game #126", "taps to win: " + _tapsToWin });
 		base.onUpdate(dt);
 	}
 

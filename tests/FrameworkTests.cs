@@ -177,7 +177,9 @@ public static class Scene
 		if (_uiContent != null) return;
 		// Main loads the save before any click can play its sound; here a fresh default save (sound on) in a folder of
 		// this run's own, written directly, so these tests do not rest on the games data import of a first start.
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "framework-tests-" + Guid.NewGuid().ToString("N")));
+		string saves = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "framework-tests-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saves);
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => System.IO.Directory.Delete(saves, true);
 		SaveManager.instance.save();
 		_uiContent = new GameObject("UIContent");
 		_uiContent.tag = "UIContent";
@@ -271,8 +273,8 @@ public class ButtonTests
 	[Fact]
 	public void hitTestUsesTheCameraThatDrawsTheButton()
 	{
-		Transform world = ViewManager.instance.worldCamera.camera.transform;
 		ButtonBase onUI = button(true, 0, 0), inWorld = button(false);
+		Transform world = ViewManager.instance.worldCamera.camera.transform;
 		world.position = new Vector3(2, -1, -10);	// the world scrolled: its button is now at the screen's centre, like the UI one
 		try { tap(0, 0, 0, 0); }
 		finally { world.position = new Vector3(0, 0, -10); }

@@ -152,7 +152,7 @@ public static class Host
 			Bounds bounds = renderer.bounds;
 			Vector3 min = camera.WorldToScreenPoint(bounds.min);
 			Vector3 max = camera.WorldToScreenPoint(bounds.max);
-			if (max.x < 0 || max.y < 0 || min.x > Screen.width || min.y > Screen.height) continue;
+			if (max.x <= min.x || max.y <= min.y || max.x < 0 || max.y < 0 || min.x > Screen.width || min.y > Screen.height) continue;
 			StringBuilder sb = new StringBuilder(renderer.gameObject.name);
 			if (text != null) sb.Append(" \"").Append(text.text).Append('"');
 			sb.AppendFormat(_inv, " [{0:0},{1:0} {2:0}x{3:0}]", min.x, min.y, max.x - min.x, max.y - min.y);

@@ -176,6 +176,8 @@ public class CollectionButton : AnimatedButton
 			break;
 
 			case "New SB Collection_idle 1":
+				// A one-shot reaction: only its first end counts (the placeholder clip loops).
+				if(_state != StateCollection.Action) break;
 				_playClip((WMUtils.getRandom(-2f, 2f) >= 0.0f) ? "SB_001_EN" : "SB_002_EN", 1.0f, true, false, false, 1.0f);
 				// The collection opens only after the reaction animation completes, not on the
 				// click itself.

@@ -710,6 +710,7 @@ public class Main : MonoBehaviour {
 				_ui.openScreen("screen_transition_menu", true, "destinationId", destinationScreenId, "departureId", departureScreenId);
 				break;
 			case "flow_transition_menu_close_all":
+				cleanWorld();
 				List<ScreenBase> openScreens = _ui.getOpenScreens();
 				// The count is read once, before any screen is closed.
 				for (int i = openScreens.Count, j = 0; j < i; j++) {

@@ -203,6 +203,8 @@ public class PlaylistsButton : AnimatedButton
 			break;
 
 			case "Patrick Playlist Tap":
+				// A one-shot reaction: only its first end counts (the placeholder clip loops).
+				if(_state != StatePlaylists.Action) break;
 				// Firing only when the tap animation completes lets the full reaction play before
 				// the screen opens.
 				DoEvent();

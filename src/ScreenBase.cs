@@ -105,6 +105,7 @@ public class ScreenBase : Element
 		if (_state == SCREEN_STATE.CLOSING || _state == SCREEN_STATE.CLOSE) return;
 
 		_isOnTop = false;
+		_doDelete = true;
 		if (_stopTweens) _tween.stopAllTweens();
 
 		if (pAnimate)
@@ -119,9 +120,9 @@ public class ScreenBase : Element
 	}
 
 	/// <summary>
-	/// OPENING runs _openScreen. CLOSE (or CLOSING) asks for the close: the state becomes CLOSING
-	/// and _closeScreen runs, once; _onCloseComplete then sets CLOSE. Once closing has begun no
-	/// other state is taken.
+	/// OPENING runs _openScreen. CLOSE (or CLOSING) asks for the close: the state becomes CLOSING,
+	/// doDelete is set (screens check it as "being deleted") and _closeScreen runs, once;
+	/// _onCloseComplete then sets CLOSE. Once closing has begun no other state is taken.
 	/// </summary>
 	protected void _setState(SCREEN_STATE pState)
 	{
@@ -130,6 +131,7 @@ public class ScreenBase : Element
 		if (pState == SCREEN_STATE.CLOSE || pState == SCREEN_STATE.CLOSING)
 		{
 			_state = SCREEN_STATE.CLOSING;
+			_doDelete = true;
 			_closeScreen();
 		}
 		else
@@ -159,8 +161,7 @@ public class ScreenBase : Element
 	}
 
 	/// <summary>
-	/// Marks the screen closed (and doDelete, which late callbacks check); WMScreenManager removes
-	/// and disposes it on its next update.
+	/// Marks the screen closed; WMScreenManager removes and disposes it on its next update.
 	/// </summary>
 	protected virtual void _onCloseComplete(params object[] pParams)
 	{

@@ -65,7 +65,7 @@ public class WMScreenManager
 		_screens.Add(screen);
 
 		// The new screen is on top before it opens, without an onRefresh.
-		_top = screen;
+		if (screen.pos.z >= 0) _top = screen;
 		_updateTop();
 		screen.open(pAnimate);
 	}
@@ -148,17 +148,23 @@ public class WMScreenManager
 	}
 
 	/// <summary>
-	/// The last screen still opening or open is on top; when that is a different screen from
-	/// before (one that was covered), it gets onRefresh.
+	/// The last screen still opening or open is on top, and so is every screen under it down to the
+	/// first one not placed in front (z below 0: the pause button, the interstitial), since those
+	/// cover nothing. When that first screen is a different one from before, it gets onRefresh.
 	/// </summary>
 	private void _updateTop()
 	{
 		List<ScreenBase> open = getOpenScreens();
-		ScreenBase top = (open.Count > 0) ? open[open.Count - 1] : null;
+		ScreenBase top = null;
 
 		for (int i = 0; i < _screens.Count; i++)
 		{
-			_screens[i].isOnTop = (_screens[i] == top);
+			_screens[i].isOnTop = false;
+		}
+		for (int i = open.Count - 1; i >= 0 && top == null; i--)
+		{
+			open[i].isOnTop = true;
+			if (open[i].pos.z >= 0) top = open[i];
 		}
 
 		bool refresh = (top != null && top != _top);

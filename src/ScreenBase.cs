@@ -92,8 +92,8 @@ public class ScreenBase : Element
 		set { _isOnTop = value; }
 	}
 
-	// Called by WMScreenManager. Without animation the open/close methods are skipped and the
-	// completion runs at once.
+	// Called by WMScreenManager. Without animation the open method is skipped, and a close runs
+	// _closeScreen (which screens use for their work on leaving) but completes at once.
 	public void open(bool pAnimate)
 	{
 		if (pAnimate) _setState(SCREEN_STATE.OPENING);
@@ -108,15 +108,8 @@ public class ScreenBase : Element
 		_doDelete = true;
 		if (_stopTweens) _tween.stopAllTweens();
 
-		if (pAnimate)
-		{
-			_setState(SCREEN_STATE.CLOSE);
-		}
-		else
-		{
-			_state = SCREEN_STATE.CLOSING;
-			_onCloseComplete();
-		}
+		_setState(SCREEN_STATE.CLOSE);
+		if (!pAnimate) _onCloseComplete();
 	}
 
 	/// <summary>

@@ -573,7 +573,7 @@ public class ScreenBatchSelect : ScreenScene
 		
 		NotificationManager.instance.hideNotifications();
 		
-		_tween.tween(_transition.renderable, 0.3f, WMTweener.tweenDict("alpha", 0), true, "", 0, "def");
+		if (_transition != null) _tween.tween(_transition.renderable, 0.3f, WMTweener.tweenDict("alpha", 0), true, "", 0, "def");
 		// The close completes after a fixed one-second timer, not when the 0.3-second fade
 		// finishes.
 		_tween.timer(1).onComplete(_onCloseComplete);

@@ -554,12 +554,11 @@ public class ScreenSplash : ScreenBase {
 	}
 	
 	protected override void _onCloseComplete(params object[] pParams){
-
+		Main.doneInitializing = true;
 		base._onCloseComplete(pParams);
 	}
 	
 	protected override void _closeScreen(){
-		Main.doneInitializing = true;
 		SaveManager.instance.saveData.tutorialData.advanceTutorialTo(TutorialState.FTUE01);
 		base._closeScreen();
 	}

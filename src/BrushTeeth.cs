@@ -407,6 +407,7 @@ public class BrushTeeth : Game {
 				break;
 			case("play to win"):
 			case("play to lose"):
+				if (++_animationEventCounter > 0) break; // once, on the clip's first end
 				// Whichever finishes first, this 2-second countdown or the Gary clip callbacks,
 				// sets endAnimComplete.
 				_timeToEnd = 2f;

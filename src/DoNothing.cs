@@ -215,6 +215,7 @@ public class DoNothing : Game
 	public override void onAnimationEvent()
 	{
 		string clip = base._clip;
+		if (this._statePatrick == DoNothing.StatePatrick.Win) return; // the deleted animation's last pass
 		if (clip != null)
 		{
 			if (!(clip == "Play Pat ButtScratch_Loop"))

@@ -685,6 +685,7 @@ public class JumpHole : Game
                 }
                 break;
             case "Lose_SB":
+                if (++this._animationEventCounter > 0) break; // once, on the clip's first end
                 RalnoTec.instance.sound.stopClip(this._sbLine);
                 this._sbLine = "SB_036_EN_3";
                 RalnoTec.instance.sound.playClip(this._sbLine, 1f, true, false, false, 1f);

@@ -322,8 +322,6 @@ public class KnockPatsRock : Game
             animation.pos.x = 2.1f;
             animation.pos.y = ConstantsApp.VIEW_H / 2.7f;
 
-            transitionAnim.doDelete = true;
-
             animation.speed = 1f;
 
             _houseSQ.animate("lose");

@@ -17,14 +17,14 @@ public class PageUpdater : MonoBehaviour
 			return localPath; }}
 	
 	/// <summary>
-	/// Only names containing _EN are fetched, with that suffix stripped; other pages are reported
-	/// as updated without a download.
+	/// Only names containing _EN are fetched (when a remoteURL is set), with that suffix stripped;
+	/// other pages are reported as updated without a download.
 	/// </summary>
 	private IEnumerator RefreshPage()
 	{
 		string remotePageName = string.Empty;
 		
-		if(pageName.Contains("_EN")) 
+		if(pageName.Contains("_EN") && !string.IsNullOrEmpty(remoteURL)) 
 		{
 			remotePageName = pageName.Replace("_EN", string.Empty); 
 		}

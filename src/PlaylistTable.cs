@@ -163,16 +163,13 @@ public class PlaylistTable : Element
 			}
 			_numDoNothing++;
 		}
-		// make sure card isn't already inserted
-		if (_slots[pSlot].draggableCard == null)
-		{
-			_id++;
-		}
-		else
+		// make sure card isn't already inserted; remove lowers the count, so the new card raises it
+		if (_slots[pSlot].draggableCard != null)
 		{
 			Debug.Log("REMOVING OLD CARD");
 			remove(pSlot);
 		}
+		_id++;
 
 		_slots[pSlot].addDraggableCard(new DraggableCard(_tweener, "id", "Draggable", "z", -0.01f), pGameInfo, pSlot);
 		_slots[pSlot].draggableCard.dispatcher.addEventListener(ButtonBase.DOWN, pDelegate);

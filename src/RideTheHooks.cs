@@ -95,8 +95,8 @@ public class RideTheHooks : Game {
 		case StateGame.Play:
             // Win is declared only after both fall tweens have finished and set their flags.
             if (_patrickIsSafe && _spongebobIsSafe) {
-                Finish();
                 RalnoTec.instance.setBool("bool_game_win", true);
+                Finish();
             }
             lastPos = cWorldPos;
 			break;

@@ -279,6 +279,7 @@ public class RockBand : Game
 		_bg1.doDelete = true;
 		_bg2.doDelete = true;
 		_successBG.doDelete = true;
+		_successBG = null;
 		
 		_bg1				= addElement(new Element( new object[]{
 			"asset", "MG_003_marchingband_floor",

@@ -768,7 +768,7 @@ public class PackElement : ButtonBase, ISleeveElement, ISlidable
 			// English gets a larger label scale than the other languages.
 			switch (LanguageManager.instance.getLanguage())
 			{
-				case "en":
+				case "EN":
 					text.renderable.scaleX = text.renderable.scaleY = 0.9f;
 					break;
 				default:

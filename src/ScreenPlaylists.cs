@@ -184,8 +184,9 @@ public class ScreenPlaylists : ScreenBase {
 						true, "quadIn", 0, "def")
 						.onComplete(_onCloseComplete);
 
-		// Hides every sub-screen so whichever is active slides away along with the tray.
-		_screenCreate.hide();
+		// Hides every sub-screen so whichever is active slides away along with the tray; the editor
+		// only when shown, since its hide clears the active playlist that Play has just set.
+		if (_screenCreate.isShowing()) _screenCreate.hide();
 		_screenAllstar.hide();
 		_screenPlaylists.hide();
 

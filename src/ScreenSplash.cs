@@ -554,11 +554,12 @@ public class ScreenSplash : ScreenBase {
 	}
 	
 	protected override void _onCloseComplete(params object[] pParams){
-		Main.doneInitializing = true;
+
 		base._onCloseComplete(pParams);
 	}
 	
 	protected override void _closeScreen(){
+		Main.doneInitializing = true;
 		SaveManager.instance.saveData.tutorialData.advanceTutorialTo(TutorialState.FTUE01);
 		base._closeScreen();
 	}
@@ -1053,7 +1054,7 @@ public class ScreenSplash : ScreenBase {
 				switch (pInput)	{
 					case INPUT_TYPE.INPUT_ESCAPE:
 						switch (pPhase) {
-							case INPUT_PHASE.UP:
+							case INPUT_PHASE.DOWN:
 								// Escape closes the first-launch notice first, then the policy
 								// menu, and only offers to quit when neither takes the input.
 								if (_iapNotification != null && _iapNotification.handleInput(pInput, pPhase, pPointer)) return;

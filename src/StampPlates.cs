@@ -375,7 +375,7 @@ public class StampPlates:Game {
 				break;
 			case "PuffLose":
 				 // A short delay after the lose animation before the end flag is set.
-				 _timeToEnd = 1.4f;
+				 if (_animationEventCounter++ < 0) _timeToEnd = 1.4f; // once, on the clip's first end
 				break;
 		}
 	}

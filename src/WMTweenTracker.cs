@@ -72,7 +72,7 @@ using System.Linq;
 			}
 			
 			_tweens[pThread][0].update(dt);
-			if (_tweens[pThread][0].isComplete)
+			if (_tweens != null && _tweens[pThread][0].isComplete) // a completion handler may have disposed this tracker
 			{
 				_tweens[pThread][0].dispose();
 				_tweens[pThread].RemoveAt(0);

@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Pause, resume and quit a run; focus and interruptions; the native receiver's addresses; the saved game.
+public class PauseSaveTests
+{
+	// First start: the notice's OK, Play, skip the cutscene, the hub's lever, then into the first game.
+	static readonly string[] TO_HUB = { "wait 3", "tap 485 111", "wait 1", "tap 813 74", "wait 3", "tap 879 497", "wait 4" };
+	static readonly string[] TO_ROUND = TO_HUB.Concat(new[] { "tap 495 317", "wait 9" }).ToArray();
+	const string PAUSE = "tap 887 489", RESUME = "tap 206 507", END_GAME = "tap 484 195";
+
+	static string[] cmds(string[] pStart, params string[] pMore) { return pStart.Concat(pMore).ToArray(); }
+
+	// What each `look` printed, in order (index 0 is what came before the first look).
+	static string[] looks(string pOutput) { return Regex.Split(pOutput, "^> look$", RegexOptions.Multiline); }
+
+	// Width of the round's timer bar in a look's text.
+	static int timer(string pLook)
+	{
+		Match m = Regex.Match(pLook, @"^\w+_Inside \[-?\d+,-?\d+ (\d+)x", RegexOptions.Multiline);
+		Assert.True(m.Success, "no timer bar in:\n" + pLook);
+		return int.Parse(m.Groups[1].Value);
+	}
+
+	static SaveData readSave(ProgramRun pRun)
+	{
+		using (FileStream file = File.OpenRead(Path.Combine(pRun.saveFolder, "saveInfo.dat")))
+			return (SaveData)new BinaryFormatter().Deserialize(file);
+	}
+
+	static void writeSave(ProgramRun pRun, SaveData pData)
+	{
+		using (FileStream file = File.Create(Path.Combine(pRun.saveFolder, "saveInfo.dat")))
+			new BinaryFormatter().Serialize(file, pData);
+	}
+
+	// How many games were loaded (the interstitial before each game) while commands pFrom up to pTo (not included) ran.
+	static int gamesLoaded(string pOutput, string[] pCommands, int pFrom, int pTo)
+	{
+		string[] byCommand = Regex.Split(pOutput, "^> ", RegexOptions.Multiline);	// [0] is the start, [i + 1] command i
+		Assert.Equal(pCommands.Length + 1, byCommand.Length);
+		return Regex.Matches(string.Concat(byCommand.Skip(pFrom + 1).Take(pTo - pFrom)), "Loading game").Count;
+	}
+
+	[Fact]
+	public void pauseButtonOrEscapeStopsTheRoundAndResumeGoesOnWhereItStopped()
+	{
+		string[] c = cmds(TO_ROUND, "look", PAUSE, "wait 1", "look", "wait 15", "look", "key escape", "wait 1", "look",
+			"wait 25", "key escape", "wait 1", "look", RESUME, "wait 2", "look");
+		int pause = TO_ROUND.Length + 1, resume = pause + 5, escape = resume + 4;
+		string output = new ProgramRun().run(c);
+		string[] l = looks(output);
+
+		Assert.DoesNotContain("\"Paused\"", l[1]);
+		Assert.Contains("\"Paused\"", l[2]);
+		Assert.Contains("\"Paused\"", l[3]);
+		Assert.Equal(timer(l[2]), timer(l[3]));		// time stands while the menu is up
+		Assert.Equal(0, gamesLoaded(output, c, pause, resume));
+		Assert.DoesNotContain("\"Paused\"", l[4]);	// Escape resumes and the round goes on
+		Assert.True(gamesLoaded(output, c, resume, escape) > 0);
+		Assert.Contains("\"Paused\"", l[5]);		// Escape pauses too
+		Assert.DoesNotContain("\"Paused\"", l[6]);	// and the menu's back button resumes
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void endButtonLeavesTheRunToItsGameover()
+	{
+		string output = new ProgramRun().run(cmds(TO_ROUND, "key escape", "wait 1", END_GAME, "wait 7", "look"));
+		string[] l = looks(output);
+
+		Assert.Contains("missionAbandoned UserAction", output);
+		Assert.DoesNotContain("\"Paused\"", l[1]);
+		Assert.DoesNotContain("pause [", l[1]);
+		Assert.Contains("\"Replay\"", l[1]);
+		Assert.Contains("\"Menu\"", l[1]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void focusLossOrInterruptPausesWithTheMenuDuringPlayAndFocusBackRaisesTheDailyCheck()
+	{
+		string[] c = cmds(TO_HUB, "focus off", "wait 1", "focus on", "wait 1", "tap 495 317", "wait 9",
+			"look", "focus off", "wait 1", "look", "focus on", "wait 10", "look", "key escape", "wait 25",
+			"pause on", "wait 1", "look", "pause off", "wait 10", "look", "tap 480 20", "wait 2", "look");
+		int focusOff = TO_HUB.Length + 7, resume = focusOff + 6, interrupt = resume + 2, tap = interrupt + 6;
+		string output = new ProgramRun().run(c);
+		string[] l = looks(output);
+
+		// Back in the hub the daily button checks the daily reward again.
+		Assert.Matches(@"^> focus on\nOnApplicationFocus: True\nDaily hours: ", output.Substring(output.IndexOf("> focus on")));
+
+		Assert.DoesNotContain("\"Paused\"", l[1]);
+		Assert.Contains("\"Paused\"", l[2]);		// focus lost during play: the menu opens
+		Assert.Contains("\"Paused\"", l[3]);		// focus back leaves the menu's pause
+		Assert.Equal(timer(l[2]), timer(l[3]));
+		Assert.Equal(0, gamesLoaded(output, c, focusOff, resume));
+		Assert.True(gamesLoaded(output, c, resume, interrupt) > 0);
+		Assert.Contains("\"Paused\"", l[4]);		// interrupted: the menu opens
+		Assert.Contains("\"Paused\"", l[5]);		// and stays when the interruption ends
+		Assert.Equal(0, gamesLoaded(output, c, interrupt, tap));
+		Assert.DoesNotContain("\"Paused\"", l[6]);	// a tap beside the menu resumes
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void focusBackOrInterruptEndDoesNotClearAPauseMenuPause()
+	{
+		string[] c = cmds(TO_ROUND, PAUSE, "wait 1", "look", "focus off", "focus on", "wait 5", "look",
+			"pause on", "pause off", "wait 5", "look", "tap 480 20", "wait 25");
+		int pause = TO_ROUND.Length, resume = pause + 11;
+		string output = new ProgramRun().run(c);
+		string[] l = looks(output);
+
+		Assert.Equal(timer(l[1]), timer(l[2]));
+		Assert.Equal(timer(l[1]), timer(l[3]));
+		Assert.Contains("\"Paused\"", l[3]);
+		Assert.Equal(0, gamesLoaded(output, c, pause, resume));
+		Assert.True(gamesLoaded(output, c, resume, c.Length) > 0);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void openedAddressesLeadToTheStoreOrTheTitle()
+	{
+		string output = new ProgramRun().run(cmds(TO_HUB, "open exampleapp://iap", "wait 3", "look", "tap 96 504", "wait 3", "look",
+			"open exampleapp://title", "wait 3", "look", "open exampleapp://elsewhere", "wait 1", "look"));
+		string[] l = looks(output);
+
+		Assert.Contains("[WMNativeReceiver](onOpenURL) exampleapp://iap", output);
+		Assert.Contains("\"Card Pack 1\"", l[1]);
+		Assert.DoesNotContain("\"Card Pack 1\"", l[2]);
+		Assert.Contains("MenuItems_Leaderboard", l[2]);
+		Assert.Contains("\"Play\"", l[3]);
+		Assert.DoesNotContain("MenuItems_Leaderboard", l[3]);
+		Assert.Contains("\"Play\"", l[4]);		// any other address is ignored
+		Assert.DoesNotContain("\"Card Pack 1\"", l[4]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void anAddressOpenedDuringARoundEndsTheRoundAndANewOneStarts()
+	{
+		string output = new ProgramRun().run(cmds(TO_ROUND, "focus off", "pause on", "open exampleapp://title", "pause off", "focus on",
+			"wait 10", "look", "tap 813 74", "wait 4", "tap 495 317", "wait 9", "look"));
+		string[] l = looks(output);
+		string onTitle = output.Substring(output.IndexOf("> open"), output.IndexOf("> tap 813 74", output.IndexOf("> open")) - output.IndexOf("> open"));
+
+		Assert.Contains("\"Play\"", l[1]);
+		Assert.DoesNotContain("pause [", l[1]);
+		Assert.DoesNotMatch(@"(?m)^(\d{3}_(?!icon)|Minigame)", l[1]);	// nothing of the round's game is left on the title
+		Assert.DoesNotContain("Loading game", onTitle);	// and the round does not go on behind it
+		Assert.Contains("pause [", l[2]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void theSavedGameIsKeptAcrossRestartsAndQuittingSaves()
+	{
+		ProgramRun program = new ProgramRun();
+		// Leaving the title sets the story going; only quitting saves that.
+		string first = program.run(cmds(TO_HUB, "quit"));
+		Assert.Contains("Save: Save file not found.", first);
+		Assert.Equal(StoryState.Story1, readSave(program).storyData.storyState);
+
+		string second = program.run("wait 3", "look", "tap 813 74", "wait 4", "look", "tap 495 317", "wait 9", PAUSE, "wait 1",
+			"tap 391 301", "wait 1", "tap 576 302", "wait 1", "look");
+		string[] l = looks(second);
+		Assert.Contains("Save: Loaded Save.", second);
+		Assert.DoesNotContain("This game offers optional in-app purchases.", l[1]);
+		Assert.DoesNotContain("\"Skip\"", l[2]);		// no cutscene again: straight to the hub
+		Assert.Contains("MenuItems_Leaderboard", l[2]);
+		Assert.Equal(2, Regex.Matches(l[3], "^Off_IconRED", RegexOptions.Multiline).Count);
+
+		string third = program.run(cmds(new[] { "wait 3", "tap 813 74", "wait 4", "tap 495 317", "wait 9" }, PAUSE, "wait 1", "look"));
+		Assert.Equal(2, Regex.Matches(looks(third)[1], "^Off_IconRED", RegexOptions.Multiline).Count);
+		SaveData save = readSave(program);
+		Assert.True(save.gameData.isSfxMuted && save.gameData.isMusicMuted);
+		Assert.DoesNotContain("Exception", first + second + third);
+	}
+
+	[Fact]
+	public void firstStartImportsTheDataFilesAndLaterStartsLoadTheSaveAsItWas()
+	{
+		ProgramRun program = new ProgramRun();
+		program.run(cmds(TO_ROUND, "quit"));
+		SaveData save = readSave(program);
+		int games = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/games.xml")).Split("<key ").Length - 1;
+		Assert.Equal(games, save.cardDatabase.numberOfGames);
+		Assert.NotEmpty(save.cardDatabase.getPlaylists());
+		int unlocked = save.cardDatabase.numberOfUnlockedGames;
+		Assert.True(unlocked > 0);
+
+		// The player's state as a later start must find it.
+		save.gameData.highScores.Insert(0, new HighScore("ZZZ", 9999, 7, DateTime.Now));
+		save.gameData.highScores.RemoveAt(3);
+		save.gameData.useDaily();
+		save.cardDatabase.getPlaylists()[0].highscore = 4321;
+		save.tutorialData.advanceTutorialTo(TutorialState.Completed);
+		writeSave(program, save);
+
+		string output = program.run("wait 3", "tap 813 74", "wait 4", "tap 702 423", "wait 3", "look", "quit");
+		Assert.Contains("Save: Loaded Save.", output);
+		Assert.Matches(@"Daily hours: (0\.|\d(\.\d+)?E-)", output);	// the daily reward was used just now
+		Assert.Contains("\"ZZZ\"", looks(output)[1]);
+		Assert.Contains("\"9,999\"", looks(output)[1]);
+		Assert.DoesNotContain("Exception", output);
+
+		SaveData again = readSave(program);
+		Assert.Equal(StoryState.Story1, again.storyData.storyState);
+		Assert.Equal(unlocked, again.cardDatabase.numberOfUnlockedGames);
+		Assert.Equal(4321, again.cardDatabase.getPlaylists()[0].highscore);
+		Assert.Equal(DailyState.Bronze, again.gameData.dailyState);
+		Assert.Equal("ZZZ", again.gameData.highScores[0].name);
+		Assert.Equal(TutorialState.Completed, again.tutorialData.tutorialState);
+	}
+}

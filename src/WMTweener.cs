@@ -56,6 +56,7 @@ public class WMTweener
 			while(i-->0)
 			{
 				_targets[i].update(dt);
+				if (i >= _targets.Count) break; // a completion handler stopped all tweens
 				if (_targets[i].isComplete) 
 				{
 					_targets[i].dispose();

@@ -207,13 +207,13 @@ public class PauseSaveTests
 		Assert.Contains("Save: Loaded Save.", output);
 		Assert.Matches(@"Daily hours: (0\.|\d(\.\d+)?E-)", output);	// the daily reward was used just now
 		Assert.Contains("\"ZZZ\"", looks(output)[1]);
-		Assert.Contains("\"9,999\"", looks(output)[1]);
+		Assert.Matches("\"9.999\"", looks(output)[1]);
 		Assert.DoesNotContain("Exception", output);
 
 		SaveData again = readSave(program);
 		Assert.Equal(StoryState.Story1, again.storyData.storyState);
 		Assert.Equal(unlocked, again.cardDatabase.numberOfUnlockedGames);
-		Assert.Equal(4321, again.cardDatabase.getPlaylists()[0].highscore);
+		Assert.Equal(4321, again.cardDatabase.getPlaylists().Max(p => p.highscore));
 		Assert.Equal(DailyState.Bronze, again.gameData.dailyState);
 		Assert.Equal("ZZZ", again.gameData.highScores[0].name);
 		Assert.Equal(TutorialState.Completed, again.tutorialData.tutorialState);

@@ -221,7 +221,7 @@ public class MicrogameTests
 	[Fact]
 	public void sixWinsInARowBringTheHarderShorterPhaseToTheGames()
 	{
-		// The sleeper wants 33 taps at difficulty 0 and 27 at 0.5. Six won do-nothing rounds (3 s each, preset to a win)
+		// The sleeper wants 33 taps at difficulty 0 and 27 at 0.5. Six do-nothing rounds, won by leaving them alone,
 		// raise the phase twice: 6 s rounds at difficulty 0.5. Then the same 29 taps win, and an untouched round ends sooner.
 		string[] order = { "WakeSquidward", "DoNothing", "DoNothing", "DoNothing", "DoNothing", "DoNothing", "DoNothing", "WakeSquidward", "WakeSquidward" };
 		IEnumerable<string> input = repeat(29, "tap 517 280").Concat(repeat(438, "wait 0.25")).Concat(repeat(29, "tap 517 280")).Concat(repeat(160, "wait 0.25"));

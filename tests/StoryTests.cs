@@ -61,10 +61,11 @@ public class StoryTests
 	}
 
 	// What `look` lists: a name, its text if any, the centre of its rectangle.
-	sealed class Item { public string name, text; public float x, y; }
+	sealed class Item { public string name, text; public float x, y, w; }
 
 	static readonly Regex ITEM = new Regex("^(.*?)(?: \"(.*)\")? \\[(-?\\d+),(-?\\d+) (\\d+)x(\\d+)\\]$");
 	static readonly float[] DIFFICULTY = { 0, 0, 0.5f, 0.5f, 1 };
+	const int WANTED = 1600;	// past the third of the high scores a new save starts with (1500)
 
 	static List<Item> items(IEnumerable<string> pLines)
 	{
@@ -74,7 +75,7 @@ public class StoryTests
 			Match m = ITEM.Match(line);
 			if (!m.Success) continue;
 			float[] r = Enumerable.Range(3, 4).Select(i => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
-			found.Add(new Item { name = m.Groups[1].Value, text = m.Groups[2].Success ? m.Groups[2].Value : null, x = r[0] + r[2] / 2, y = r[1] + r[3] / 2 });
+			found.Add(new Item { name = m.Groups[1].Value, text = m.Groups[2].Success ? m.Groups[2].Value : null, x = r[0] + r[2] / 2, y = r[1] + r[3] / 2, w = r[2] });
 		}
 		return found;
 	}
@@ -104,8 +105,9 @@ public class StoryTests
 	sealed class Round { public string game; public int score, lost; }
 
 	// Plays the run the lever started up to its gameover screen. Each round is dealt by the interstitial ("Name: X" in
-	// the log); once the gameplay screen shows its timer bar it is played (pWell) or left alone.
-	static List<Round> playRun(Player p, bool pWell)
+	// the log); once the gameplay screen shows its timer bar it is played while the score is below pScore, then left
+	// alone (the rounds are lost, so the run ends).
+	static List<Round> playRun(Player p, int pScore)
 	{
 		List<Round> rounds = new List<Round>();
 		int seen = p.log.Count, phase = 0;
@@ -113,26 +115,27 @@ public class StoryTests
 		{
 			Round round = new Round();
 			bool faster = false;
-			while (true)
+			for (int wait = 0; ; wait++)
 			{
+				Assert.True(wait < 600, "no round dealt");
 				List<string> lines = p.send("wait 0.1", "look");
 				for (; seen < p.log.Count; seen++)
 				{
 					Match m = Regex.Match(p.log[seen], "^Name: (\\w+)$");
 					if (m.Success) round.game = m.Groups[1].Value;
 				}
-				if (shows(lines, "TallyBG2")) return rounds;
+				if (shows(lines, "TallyBG2") && rounds.Count > 0) return rounds;
 				foreach (Item item in items(lines).Where(i => i.name == "TikiIslandFont" && i.text != null))
 				{
 					if (item.text == "Faster!") faster = true;
 					if (Regex.IsMatch(item.text, "^\\d+$")) round.score = Math.Max(round.score, int.Parse(item.text));
 				}
-				round.lost = Math.Max(round.lost, items(lines).Count(i => i.name == "TransitorySpongebob"));
+				round.lost = Math.Max(round.lost, items(lines).Count(i => i.name == "TransitorySpongebob" && i.w < 50));	// at its size
 				if (round.game != null && shows(lines, "Frame_Middle")) break;
 			}
 			if (faster) phase++;
 			rounds.Add(round);
-			if (pWell) playGame(p, round.game, DIFFICULTY[Math.Min(phase, 4)]);
+			if (round.score < pScore) playGame(p, round.game, DIFFICULTY[Math.Min(phase, 4)]);
 		}
 		throw new Exception("the run did not end");
 	}
@@ -216,13 +219,12 @@ public class StoryTests
 				}
 				break;
 			case "DontFall":		// when he starts to fall, tilts hard one way, then the other, until he sways back
-				for (int f = 0; f < 720; f += 3)
+				for (int f = 1; f < 240 && (f % 10 != 0 || playing(p)); f++)
 				{
 					if (!p.send("wait 0.05").Contains("AlmostFalling")) continue;
 					bool back = false;
 					for (int k = 0; k < 26 && !back; k++) back = p.send(k < 5 ? "tilt 8 0 0" : "tilt -8 0 0").Contains("Tilting");
 					p.send("tilt 0 0 0");
-					if (f % 30 == 0 && !playing(p)) break;
 				}
 				break;
 		}
@@ -259,7 +261,7 @@ public class StoryTests
 			List<string> lines = p.send("wait 0.5", "look");
 			scenes.AddRange(items(lines).Select(it => it.name).Where(n => Regex.IsMatch(n, "^S0\\d$")).Except(scenes));
 			Item skip = find(lines, "TikiIslandFont", "Skip");
-			if (skip != null && skip.y > 400) p.send(tap(skip));
+			if (skip != null && skip.y > 400) p.send(tap(skip), "wait 2");
 			else if (shows(lines, "MenuItems_Leaderboard") && shows(lines, "WumboMaster") && !shows(lines, "transition-swirl"))
 			{
 				p.send("wait 2");
@@ -299,7 +301,7 @@ public class StoryTests
 
 		// The lever starts a run, played well: rounds won and lost, each loss one more X among the lives.
 		p.send(tapOn(p, "WumboMaster"));
-		List<Round> run = playRun(p, true);
+		List<Round> run = playRun(p, WANTED);
 		string summary = string.Join(", ", run.Select(r => r.game + " " + r.score + " " + r.lost));
 		Assert.True(run.Count >= 3, summary);
 		Assert.Contains(run.Zip(run.Skip(1), (a, b) => b.score > a.score), won => won);
@@ -324,21 +326,22 @@ public class StoryTests
 
 		// A run left alone scores too little for the chapter or a high score: Replay starts another run, Menu goes back.
 		p.send(tapOn(p, "WumboMaster"));
-		run = playRun(p, false);
+		run = playRun(p, 0);
 		Assert.Equal(new[] { 0, 1, 2 }, run.Select(r => r.lost).Distinct());
 		Assert.Equal("buttons", gameover(p));
 		Assert.DoesNotContain(p.send("look"), line => line.Contains("Enter High Score"));
 		p.send(tapOn(p, "TikiIslandFont", "Replay"));
-		Assert.NotEmpty(playRun(p, false));
+		Assert.NotEmpty(playRun(p, 0));
 		Assert.Equal("buttons", gameover(p));
 		p.send(tapOn(p, "TikiIslandFont", "Menu"));
 		Assert.Empty(toHub(p));
 
 		// Until a run passes the third high score: play again (a chapter may move on meanwhile).
-		for (int attempt = 0; !initials && attempt < 4; attempt++)
+		int runs = 3;
+		for (int attempt = 0; !initials && attempt < 4; attempt++, runs++)
 		{
 			p.send(tapOn(p, "WumboMaster"));
-			playRun(p, true);
+			playRun(p, WANTED);
 			offer = gameover(p);
 			if (offer == "highscore")
 			{
@@ -364,7 +367,9 @@ public class StoryTests
 		SaveData save = load(p);
 		Assert.True(save.storyData.storyState >= StoryState.Story2, save.storyData.storyState.ToString());
 		Assert.False(save.storyData.isStoryReady());
+		Assert.Equal(runs, save.gameData.sessionsPlayed);	// one session each pull of the lever and each Replay
 		Assert.Equal(names, save.gameData.highScores.Select(h => h.name));
+		Assert.True(save.cardDatabase.getGameInfo("LaunchViking").unlocked > 0, "the award card is not unlocked");
 		Player again = new Player(p.saveFolder);
 		again.send("wait 3");
 		again.send(tapOn(again, "TikiIslandFont", "Play"), "wait 1");

@@ -4,10 +4,8 @@ namespace Soomla.Store
 	// The catalogue a game registers with the store (IAPItems in src).
 	public interface IStoreAssets
 	{
-		int GetVersion();
 		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
 		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 }

@@ -4,33 +4,23 @@ namespace Soomla.Store
 {
 	public static class SoomlaStore
 	{
-		public static bool Initialized { get; private set; }
-		public static bool IsBillingSupported { get; private set; }
-		public static bool IabServiceStarted { get; private set; }
-
-		public static bool Initialize(IStoreAssets storeAssets)
+		public static void Initialize(IStoreAssets storeAssets)
 		{
 			StoreInfo.SetStoreAssets(storeAssets);
-			Initialized = true;
-			IsBillingSupported = true;
 			StoreEvents.OnBillingSupported();
-			StoreEvents.OnSoomlaStoreInitialized();
-			return true;
 		}
 
-		public static void StartIabServiceInBg() { IabServiceStarted = true; }
+		// The in-app billing service has no state here.
+		public static void StartIabServiceInBg() { }
 
-		public static void StopIabServiceInBg() { IabServiceStarted = false; }
+		public static void StopIabServiceInBg() { }
 
 		public static void RestoreTransactions()
 		{
 			UnityEngine.Debug.Log("[soomla] restore transactions: nothing to restore");
-			StoreEvents.OnRestoreTransactionsFinished(true);
 		}
 
-		public static void RefreshInventory()
-		{
-			StoreEvents.OnMarketItemsRefreshFinished(StoreInfo.marketItems());
-		}
+		// The market is never asked, so there is nothing to refresh.
+		public static void RefreshInventory() { }
 	}
 }

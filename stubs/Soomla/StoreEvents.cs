@@ -7,7 +7,6 @@ namespace Soomla.Store
 {
 	public static class StoreEvents
 	{
-		public static Action OnSoomlaStoreInitialized = delegate { };
 		public static Action OnBillingSupported = delegate { };
 		public static Action OnBillingNotSupported = delegate { };
 		public static Action<PurchasableVirtualItem> OnItemPurchaseStarted = delegate { };
@@ -15,8 +14,5 @@ namespace Soomla.Store
 		public static Action<PurchasableVirtualItem, string, Dictionary<string, string>> OnMarketPurchase = delegate { };
 		public static Action<PurchasableVirtualItem, string> OnItemPurchased = delegate { };
 		public static Action<VirtualGood, int, int> OnGoodBalanceChanged = delegate { };
-		public static Action<bool> OnRestoreTransactionsFinished = delegate { };
-		public static Action<List<MarketItem>> OnMarketItemsRefreshFinished = delegate { };
-		public static Action<string> OnUnexpectedErrorInStore = delegate { };
 	}
 }

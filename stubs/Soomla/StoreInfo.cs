@@ -39,12 +39,5 @@ namespace Soomla.Store
 			if (productId == null || !_byProductId.TryGetValue(productId, out item)) throw new KeyNotFoundException("[soomla] no item with product id " + productId);
 			return item;
 		}
-
-		internal static List<MarketItem> marketItems()
-		{
-			var list = new List<MarketItem>();
-			foreach (PurchasableVirtualItem pvi in _byProductId.Values) list.Add(((PurchaseWithMarket)pvi.PurchaseType).MarketItem);
-			return list;
-		}
 	}
 }

@@ -12,11 +12,5 @@ namespace Soomla.Store
 			UnityEngine.Debug.Log("[soomla] purchase of " + itemId + " cancelled: no market here");
 			StoreEvents.OnMarketPurchaseCancelled(item);
 		}
-
-		public static int GetItemBalance(string itemId)
-		{
-			StoreInfo.GetItemByItemId(itemId);
-			return 0;	// nothing is bought through this stand-in
-		}
 	}
 }

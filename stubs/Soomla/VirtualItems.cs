@@ -5,9 +5,9 @@ namespace Soomla.Store
 {
 	public class VirtualItem
 	{
-		public string Name, Description, ItemId;
+		public string Name, ItemId;
 
-		public VirtualItem(string name, string description, string itemId) { Name = name; Description = description; ItemId = itemId; }
+		public VirtualItem(string name, string description, string itemId) { Name = name; ItemId = itemId; }
 	}
 
 	public class PurchasableVirtualItem : VirtualItem
@@ -64,21 +64,12 @@ namespace Soomla.Store
 		public string ProductId;
 		public double Price;
 		private PurchaseWithMarket _owner;
-		private string _marketTitle, _marketPriceAndCurrency;
 
 		internal MarketItem(string productId, double price, PurchaseWithMarket owner) { ProductId = productId; Price = price; _owner = owner; }
 
 		// The market is never asked here, so these answer from the catalogue: the item's name and its price in dollars.
-		public string MarketTitle
-		{
-			get { return _marketTitle ?? (_owner != null && _owner.AssociatedItem != null ? _owner.AssociatedItem.Name : ProductId); }
-			set { _marketTitle = value; }
-		}
+		public string MarketTitle { get { return _owner.AssociatedItem != null ? _owner.AssociatedItem.Name : ProductId; } }
 
-		public string MarketPriceAndCurrency
-		{
-			get { return _marketPriceAndCurrency ?? "$" + Price.ToString("0.00", CultureInfo.InvariantCulture); }
-			set { _marketPriceAndCurrency = value; }
-		}
+		public string MarketPriceAndCurrency { get { return "$" + Price.ToString("0.00", CultureInfo.InvariantCulture); } }
 	}
 }

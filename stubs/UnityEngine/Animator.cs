@@ -6,13 +6,11 @@ namespace UnityEngine
 {
 	public struct AnimatorStateInfo
 	{
-		internal string _name;
 		internal float _normalizedTime, _length;
 
 		// Whole passes plus the fraction of the current one; grows past 1 while the state loops.
 		public float normalizedTime { get { return _normalizedTime; } }
 		public float length { get { return _length; } }
-		public bool IsName(string name) { return name == _name || name == "Base Layer." + _name; }
 	}
 
 	// The clips are not in the repo, so every state plays a placeholder clip of 1 s, looping. Each pass ends
@@ -49,7 +47,6 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			AnimatorStateInfo i = new AnimatorStateInfo();
-			i._name = _state ?? "";
 			i._normalizedTime = (float)(_time / ClipLength);
 			i._length = speed == 0f ? ClipLength : ClipLength / Math.Abs(speed);
 			return i;

@@ -7,7 +7,7 @@ namespace UnityEngine
 	// Sample data is not kept: only the length matters here.
 	public class AudioClip : Object
 	{
-		private int _samples, _channels, _frequency;
+		private int _samples, _frequency;
 
 		private AudioClip() { }
 
@@ -16,14 +16,10 @@ namespace UnityEngine
 			AudioClip c = new AudioClip();
 			c.name = name;
 			c._samples = lengthSamples;
-			c._channels = channels;
 			c._frequency = frequency;
 			return c;
 		}
 
-		public int samples { get { return _samples; } }
-		public int channels { get { return _channels; } }
-		public int frequency { get { return _frequency; } }
 		public float length { get { return _frequency > 0 ? (float)_samples / _frequency : 0f; } }
 	}
 
@@ -37,7 +33,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool mute;
 
 		private float _time;
 		private bool _playing, _paused;
@@ -52,7 +47,6 @@ namespace UnityEngine
 		// Plays from the current time (0 after Stop or the clip's end).
 		public void Play() { _playing = true; _paused = false; }
 		public void Pause() { if (_playing) _paused = true; }
-		public void UnPause() { _paused = false; }
 		public void Stop() { _playing = _paused = false; _time = 0f; }
 
 		// As in Unity, a source with playOnAwake starts when it becomes active and stops when it goes inactive.

@@ -6,9 +6,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collider : Component
@@ -25,7 +23,6 @@ namespace UnityEngine
 			float t;
 			if (!intersect(ray, out t) || t > maxDistance) return false;
 			hitInfo.point = ray.GetPoint(t);
-			hitInfo.distance = t;
 			hitInfo.collider = this;
 			return true;
 		}

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Component, UnityEngine.Behaviour): not Unity's code; written for this project so it runs without Unity.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -9,18 +7,10 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _gameObject; } }
 		public Transform transform { get { return _gameObject._transform; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-		public Renderer renderer { get { return _gameObject.renderer; } }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-		public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessageUpwards(methodName, value, options); }
 
 		// The GameObject became active in the hierarchy / stopped being so (MonoBehaviour sends the messages).

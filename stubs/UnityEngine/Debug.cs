@@ -3,13 +3,10 @@ using System;
 
 namespace UnityEngine
 {
-	// Log and LogWarning write a line to standard output; LogError and LogException to standard error.
+	// Log writes a line to standard output; LogError and LogException to standard error.
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
-
 		public static void Log(object message) { Console.Out.WriteLine(text(message)); }
-		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + text(message)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + text(message)); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

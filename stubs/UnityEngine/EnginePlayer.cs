@@ -54,23 +54,6 @@ namespace UnityEngine
 			hasQuit = true;
 		}
 
-		// Destroys every object and puts Time, Input, Screen, the keyboard and Application back to their defaults.
-		public static void reset()
-		{
-			foreach (GameObject go in GameObject._all.ToArray())
-				if (!go._destroyed && ReferenceEquals(go._transform._parent, null)) go.destroyNow();
-			GameObject._all.Clear();
-			_coroutines.Clear();
-			_frameId = 0;
-			hasQuit = false;
-			exceptions.Clear();
-			Time.reset();
-			Input.reset();
-			Screen.reset();
-			TouchScreenKeyboard.current = null;
-			Application.runInBackground = false;
-		}
-
 		private static List<MonoBehaviour> scripts()
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();

@@ -3,37 +3,31 @@
 // Everything here is set by the host between frames (EnginePlayer.runFrame):
 //   Input.setMouse(float x, float y, bool down)  pointer in screen pixels (0,0 bottom left); button 0 pressed or not
 //   Input.setKey(KeyCode key, bool down)         a key pressed or released
-//   Input.setAxis(string axis, float value)      what GetAxisRaw(axis) answers (0 when never set)
 //   Input.acceleration = new Vector3(x, y, z)    the accelerometer (default (0,0,-1): a phone lying flat)
 //   TouchScreenKeyboard.hostType(string text)    fills the last opened on-screen keyboard and confirms it
 //   TouchScreenKeyboard.current                  that keyboard (null when none was opened)
-// GetMouseButtonDown/Up and GetKeyDown/Up are true for exactly one frame, as in Unity.
+// GetMouseButtonDown/Up and GetKeyDown/Up are true for exactly one frame, as in Unity. No axis is ever moved (GetAxisRaw is 0).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input
 	{
 		private static readonly bool[] _button = new bool[3], _buttonDown = new bool[3], _buttonUp = new bool[3];
 		private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _keysDown = new HashSet<KeyCode>(), _keysUp = new HashSet<KeyCode>();
-		private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-		private static readonly Vector3 FLAT = new Vector3(0f, 0f, -1f);
 
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector3 acceleration { get; set; } = FLAT;
+		public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
 		public static bool multiTouchEnabled { get; set; }
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static int touchCount { get { return 0; } }
+		public static bool simulateMouseWithTouches { get; set; }
 
-		public static bool GetMouseButton(int button) { return _button[button]; }
 		public static bool GetMouseButtonDown(int button) { return _buttonDown[button]; }
 		public static bool GetMouseButtonUp(int button) { return _buttonUp[button]; }
-		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return _keysUp.Contains(key); }
-		public static float GetAxisRaw(string axisName) { float v; return _axes.TryGetValue(axisName, out v) ? v : 0f; }
+		public static float GetAxisRaw(string axisName) { return 0f; }
 
 		public static void setMouse(float x, float y, bool down)
 		{
@@ -47,24 +41,12 @@ namespace UnityEngine
 			if (down && _keys.Add(key)) _keysDown.Add(key);
 			if (!down && _keys.Remove(key)) _keysUp.Add(key);
 		}
-		public static void setAxis(string axisName, float value) { _axes[axisName] = value; }
 
 		internal static void endFrame()
 		{
 			for (int i = 0; i < 3; i++) _buttonDown[i] = _buttonUp[i] = false;
 			_keysDown.Clear();
 			_keysUp.Clear();
-		}
-		internal static void reset()
-		{
-			endFrame();
-			for (int i = 0; i < 3; i++) _button[i] = false;
-			_keys.Clear();
-			_axes.Clear();
-			mousePosition = Vector3.zero;
-			acceleration = FLAT;
-			multiTouchEnabled = false;
-			simulateMouseWithTouches = true;
 		}
 	}
 
@@ -82,8 +64,8 @@ namespace UnityEngine
 
 		private TouchScreenKeyboard(string text) { this.text = text ?? ""; active = true; }
 
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true,
-			bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert,
+			string textPlaceholder)
 		{
 			return current = new TouchScreenKeyboard(text);
 		}

@@ -35,8 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
 			Matrix4x4 m = new Matrix4x4();
@@ -84,13 +82,6 @@ namespace UnityEngine
 				for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, 4 + c];
 				return m;
 			}
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector3 v = MultiplyPoint3x4(p);
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			return w == 1f || w == 0f ? v : v / w;
 		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 p)

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		// Destruction is immediate (Unity waits for the end of the frame; nothing here depends on the delay).
 		public static void Destroy(Object obj) { if (!isNull(obj)) obj.destroyNow(); }
-		public static void DestroyImmediate(Object obj) { Destroy(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
 		internal virtual void destroyNow() { _destroyed = true; }
@@ -55,7 +54,6 @@ namespace UnityEngine
 			return ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-		public static implicit operator bool(Object o) { return !isNull(o); }
 		public override bool Equals(object other)
 		{
 			if (other == null) return _destroyed;

@@ -37,45 +37,13 @@ namespace UnityEngine
 		}
 
 		// Unity's order: rotate about Z, then X, then Y (degrees)
-		public static Quaternion Euler(float ex, float ey, float ez)
+		public static Quaternion Euler(Vector3 e)
 		{
-			double hx = ex * Math.PI / 360.0, hy = ey * Math.PI / 360.0, hz = ez * Math.PI / 360.0;
+			double hx = e.x * Math.PI / 360.0, hy = e.y * Math.PI / 360.0, hz = e.z * Math.PI / 360.0;
 			Quaternion qx = new Quaternion((float)Math.Sin(hx), 0f, 0f, (float)Math.Cos(hx));
 			Quaternion qy = new Quaternion(0f, (float)Math.Sin(hy), 0f, (float)Math.Cos(hy));
 			Quaternion qz = new Quaternion(0f, 0f, (float)Math.Sin(hz), (float)Math.Cos(hz));
 			return qy * qx * qz;
-		}
-		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-
-		// angles in [0, 360), read back from the rotation matrix R = Ry * Rx * Rz
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				double m12 = 2.0 * (y * z - w * x), m02 = 2.0 * (x * z + w * y), m22 = 1.0 - 2.0 * (x * x + y * y);
-				double m10 = 2.0 * (x * y + w * z), m11 = 1.0 - 2.0 * (x * x + z * z);
-				double cx = Math.Sqrt(m10 * m10 + m11 * m11), ax = Math.Atan2(-m12, cx), ay, az;
-				if (cx > 1e-6)
-				{
-					ay = Math.Atan2(m02, m22);
-					az = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					double m00 = 1.0 - 2.0 * (y * y + z * z), m20 = 2.0 * (x * z - w * y);
-					ay = Math.Atan2(-m20, m00);
-					az = 0.0;
-				}
-				return new Vector3(Wrap(ax), Wrap(ay), Wrap(az));
-			}
-			set { this = Euler(value); }
-		}
-
-		private static float Wrap(double rad)
-		{
-			double d = rad * 180.0 / Math.PI % 360.0;
-			if (d < 0) d += 360.0;
-			return d >= 360.0 ? 0f : (float)d;
 		}
 
 		// shortest rotation turning direction a into direction b

@@ -12,8 +12,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public int sortingOrder;
 
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-
 		public int sortingLayerID { get { return _layerID; } set { _layerID = value; } }
 		public string sortingLayerName
 		{

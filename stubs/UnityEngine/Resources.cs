@@ -11,7 +11,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static Object Load(string path, Type type)
 		{
 			string file = find(path), name = Path.GetFileName(path);
@@ -48,10 +47,8 @@ namespace UnityEngine
 	{
 		private readonly byte[] _bytes;
 
-		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? ""), "") { }
 		internal TextAsset(byte[] bytes, string name) { _bytes = bytes; this.name = name; }
 
-		public byte[] bytes { get { return _bytes; } }
 		// UTF-8, a byte order mark left out.
 		public string text { get { using (StreamReader r = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true)) return r.ReadToEnd(); } }
 		public override string ToString() { return text; }

@@ -11,21 +11,17 @@ namespace UnityEngine
 		private Sprite() { }
 
 		// pivot is normalized within rect ((0.5, 0.5) = centre), as in Unity.
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			Sprite s = new Sprite();
 			s._texture = texture;
 			s._rect = rect;
 			s._pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s._pixelsPerUnit = pixelsPerUnit;
 			return s;
 		}
 
 		public Texture2D texture { get { return _texture; } }
 		public Rect rect { get { return _rect; } }
-		public Vector2 pivot { get { return _pivot; } } // in pixels from the rect's bottom-left, as Unity answers it
-		public float pixelsPerUnit { get { return _pixelsPerUnit; } }
 
 		// Local box in world units around the pivot (Unity gives sprites a depth of 0.2).
 		public Bounds bounds

@@ -5,19 +5,14 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal const float FRAME = 1f / 60f;
-		internal static double _time, _unscaledTime;
+		internal static double _time;
 		private static float _timeScale = 1f, _deltaTime = FRAME;
 
 		public static float timeScale { get { return _timeScale; } set { _timeScale = value < 0f ? 0f : value; } }
 		public static float deltaTime { get { return _deltaTime; } }
 		public static float unscaledDeltaTime { get { return FRAME; } }
-		public static float time { get { return (float)_time; } }
-		public static float unscaledTime { get { return (float)_unscaledTime; } }
-		public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
-		public static int frameCount { get; private set; }
 
 		internal static void beginFrame() { _deltaTime = FRAME * _timeScale; }
-		internal static void endFrame() { _time += _deltaTime; _unscaledTime += FRAME; frameCount++; }
-		internal static void reset() { _time = _unscaledTime = 0; _timeScale = 1f; _deltaTime = FRAME; frameCount = 0; }
+		internal static void endFrame() { _time += _deltaTime; }
 	}
 }

@@ -9,16 +9,13 @@ namespace UnityEngine
 	// (no run may call an outside address). isDone is true from the start.
 	public class WWW : IDisposable
 	{
-		public string url { get; private set; }
 		public string text { get; private set; } = "";
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			string path = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) path = Uri.UnescapeDataString(url.Substring(7));
 			else if (url.Contains("://")) { error = "no network"; return; }

@@ -1,22 +1,15 @@
 // Stand-in for the in-app web view plug-in (WebViewObject, a native browser view): not the vendor's code; written for this project so it runs without Unity.
-// Nothing is drawn: a local page is read, and its address and title are kept and logged. There is no network here.
+// Nothing is drawn: a local page is read, and its address and title are logged. There is no network here.
 using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
-	public bool visible { get; private set; }
-	public int marginLeft, marginTop, marginRight, marginBottom;
-	public string url { get; private set; }
-	public string title { get; private set; }
+	// Nothing is drawn, so margins and visibility change nothing.
+	public void SetMargins(int pLeft, int pTop, int pRight, int pBottom) { }
 
-	public void SetMargins(int pLeft, int pTop, int pRight, int pBottom)
-	{
-		marginLeft = pLeft; marginTop = pTop; marginRight = pRight; marginBottom = pBottom;
-	}
-
-	public void SetVisibility(bool pVisible) { visible = pVisible; }
+	public void SetVisibility(bool pVisible) { }
 
 	public void LoadURL(string pUrl)
 	{
@@ -28,9 +21,7 @@ public class WebViewObject : MonoBehaviour
 		}
 		string page = File.ReadAllText(path);
 		Match m = Regex.Match(page, "<title[^>]*>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-		url = pUrl;
-		title = m.Success ? m.Groups[1].Value.Trim() : page.Split('\n')[0].Trim();
-		Debug.Log("[webview] " + url + " " + title);
+		Debug.Log("[webview] " + pUrl + " " + (m.Success ? m.Groups[1].Value.Trim() : page.Split('\n')[0].Trim()));
 	}
 
 	public void Destroy() { Object.Destroy(gameObject); }

@@ -6,10 +6,8 @@ public class tk2dBaseSprite : MonoBehaviour
 {
 	public Color color = Color.white;
 
-	public string spriteName { get; private set; }
-
 	// The Renderer on this GameObject (added if missing); SortingOrder is kept on it.
-	public new Renderer renderer { get { return tk2dRenderer.of(gameObject); } }
+	public Renderer renderer { get { return tk2dRenderer.of(gameObject); } }
 
 	public int SortingOrder
 	{
@@ -19,7 +17,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	private void Awake() { tk2dRenderer.of(gameObject); }
 
-	public void SetSprite(string pName) { spriteName = pName; }
+	public void SetSprite(string pName) { }	// every sprite is the placeholder
 
 	// In local space.
 	public Bounds GetBounds() { return new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f)); }

@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit (tk2dTextMesh, a Unity plug-in): not tk2d's code; written for this project so it runs without Unity.
-// The fonts are missing, so text is measured as a fixed-width font: every character is 0.5 units wide and a line 0.5 units high
-// (times scale); wordWrapWidth and maxChars count characters.
+// The fonts are missing, so text is measured as a fixed-width font: every character is 0.5 units wide and a line 0.5 units high;
+// wordWrapWidth counts characters.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,15 +9,13 @@ public class tk2dTextMesh : MonoBehaviour
 	public const float CHAR_SIZE = 0.5f;
 
 	public string text = "";
-	public Vector3 scale = Vector3.one;
 	public TextAnchor anchor = TextAnchor.LowerLeft;
-	public int maxChars;			// 0: no limit
 	public int wordWrapWidth;		// 0: no wrapping
 	public float lineSpacing;
 	public Color color = Color.white;
 
 	// The Renderer on this GameObject (added if missing); SortingOrder is kept on it. Its bounds are GetBounds in world space.
-	public new Renderer renderer { get { return tk2dRenderer.of(gameObject); } }
+	public Renderer renderer { get { return tk2dRenderer.of(gameObject); } }
 
 	public int SortingOrder
 	{
@@ -27,15 +25,11 @@ public class tk2dTextMesh : MonoBehaviour
 
 	private void Awake() { tk2dRenderer.of(gameObject); }
 
-	// Changes show at once here; kept for callers that commit.
-	public void Commit() { }
-
-	// The lines as shown: cut at maxChars, split at new lines and wrapped at wordWrapWidth.
+	// The lines as shown: split at new lines and wrapped at wordWrapWidth.
 	public List<string> GetLines(string pText)
 	{
 		var lines = new List<string>();
 		if (string.IsNullOrEmpty(pText)) return lines;
-		if (maxChars > 0 && pText.Length > maxChars) pText = pText.Substring(0, maxChars);
 		foreach (string raw in pText.Replace("\r", "").Split('\n'))
 		{
 			if (wordWrapWidth <= 0) { lines.Add(raw); continue; }
@@ -53,13 +47,13 @@ public class tk2dTextMesh : MonoBehaviour
 		return lines;
 	}
 
-	// The local box the string would take with this mesh's scale, anchor, wrap and spacing.
+	// The local box the string would take with this mesh's anchor, wrap and spacing.
 	public Bounds GetEstimatedMeshBoundsForString(string pText)
 	{
 		List<string> lines = GetLines(pText);
 		int longest = 0;
 		foreach (string l in lines) longest = Mathf.Max(longest, l.Length);
-		float w = longest * CHAR_SIZE * scale.x, h = lines.Count * (1f + lineSpacing) * CHAR_SIZE * scale.y;
+		float w = longest * CHAR_SIZE, h = lines.Count * (1f + lineSpacing) * CHAR_SIZE;
 		int col = (int)anchor % 3, row = (int)anchor / 3;	// Left/Center/Right, Upper/Middle/Lower
 		return new Bounds(new Vector3((1 - col) * w * 0.5f, (row - 1) * h * 0.5f, 0f), new Vector3(Mathf.Abs(w), Mathf.Abs(h), 0f));
 	}

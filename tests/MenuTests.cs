@@ -1,62 +1,21 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Soomla.Store;
 using Xunit;
+using static ProgramRun;
 
 // The hub's menus, played from the program's start: collection, daily reward, store, options, credits, policies.
-// Saves are prepared in-process with the program's own SaveManager (which shares statics with the engine tests,
-// hence the collection). Taps are at the centres of the rectangles `look` lists on the chapter-4 hub:
+// Saves are prepared at chapter 4 (every menu open) in-process with the program's own SaveManager (which shares
+// statics with the engine tests, hence the collection). Taps are at the centres of the rectangles `look` lists on the chapter-4 hub:
 // Play (813,74); hub: collection (700,140), store (190,63), daily (837,127), settings (209,434).
 [Collection("engine")]
 public class MenuTests
 {
 	const string Hub = "wait 2\ntap 813 74\nwait 3";
 	const string Options = Hub + "\ntap 209 434\nwait 2";
-
-	// A new game moved on to chapter 4 as the story does (every menu open), the first-run notice seen; in pRun's folder.
-	static SaveData prepare(ProgramRun pRun)
-	{
-		return inSaveFolder(pRun, () =>
-		{
-			SaveData save = SaveManager.instance.reset();
-			save.storyData._forceToStory(StoryState.Story4);
-			save.storyData.doStory();
-			save.gameData.logOpen();
-			SaveManager.instance.save();
-			return save;
-		});
-	}
-
-	static SaveData load(ProgramRun pRun)
-	{
-		return inSaveFolder(pRun, () => SaveManager.instance.load());
-	}
-
-	static T inSaveFolder<T>(ProgramRun pRun, Func<T> pWork)
-	{
-		string before = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", pRun.saveFolder);
-		try { return pWork(); }
-		finally { Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", before); }
-	}
-
-	static string run(ProgramRun pRun, string pCommands)
-	{
-		string output = pRun.run(pCommands.Split('\n'));
-		Assert.DoesNotContain("Exception", output);
-		return output;
-	}
-
-	// What each `look` printed, in order.
-	static string[] looks(string pOutput)
-	{
-		return Regex.Split(pOutput, "^> look\n", RegexOptions.Multiline).Skip(1)
-			.Select(s => Regex.Split(s, "^> ", RegexOptions.Multiline)[0]).ToArray();
-	}
 
 	// Width in pixels of the first thing named pName in a look.
 	static int width(string pLook, string pName)
@@ -66,17 +25,12 @@ public class MenuTests
 		return int.Parse(m.Groups[1].Value);
 	}
 
-	static int count(string pText, string pPart)
-	{
-		return Regex.Matches(pText, Regex.Escape(pPart)).Count;
-	}
-
 	[Fact]
 	public void collectionZoomsAndFlipsAnUnlockedCardOffersTheStoreForAPackCardAndGoesBack()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
-		string[] seen = looks(run(program, Hub + "\ntap 700 140\nwait 6\nlook" +
+		program.prepare(StoryState.Story4);
+		string[] seen = looks(program.runWithoutException(Hub + "\ntap 700 140\nwait 6\nlook" +
 			"\ntap 245 168\nwait 1\nlook" +						// an unlocked card: it zooms
 			"\ntap 480 275\nwait 1\ndown 480 275\nmove 492 275\nmove 502 275\nup 502 275\nwait 1\nlook" +	// flip, rub its back
 			"\ntap 100 300\nwait 1\ndown 800 280\nmove 700 280\nmove 600 280\nmove 500 280\nup 500 280\nwait 2\nlook" +	// shrink it, swipe on
@@ -102,19 +56,19 @@ public class MenuTests
 	public void dailyButtonRingsClaimGivesBronzeAndTheClaimTimeIsKeptOverARestart()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
-		string first = run(program, Hub + "\nlook\ntap 837 127\nwait 2\nlook\ntap 472 92\nwait 2\nlook");
+		program.prepare(StoryState.Story4);
+		string first = program.runWithoutException(Hub + "\nlook\ntap 837 127\nwait 2\nlook\ntap 472 92\nwait 2\nlook");
 		string[] seen = looks(first);
 		Assert.Contains("MenuItems_Daily", seen[0]);
 		Assert.Contains("\"Daily Bonus\"", seen[1]);
 		Assert.Contains("\"Today: None. Tomorrow: Silver.\"", seen[1]);
 		Assert.DoesNotContain("MenuItems_Daily", seen[2]);
 		Assert.DoesNotContain("Daily Bonus", seen[2]);
-		GameData saved = load(program).gameData;
+		GameData saved = program.load().gameData;
 		Assert.Equal(DailyState.Bronze, saved.dailyState);
 		Assert.Equal(0.1f, saved.dailyBonus);
 
-		string second = run(program, Hub + "\nlook");
+		string second = program.runWithoutException(Hub + "\nlook");
 		double hours = double.Parse(Regex.Match(second, "Daily hours: (\\S+)").Groups[1].Value, CultureInfo.InvariantCulture);
 		Assert.InRange(hours, 0, 0.1);
 		Assert.DoesNotContain("MenuItems_Daily", looks(second)[0]);
@@ -123,7 +77,7 @@ public class MenuTests
 	[Fact]
 	public void dailyClaimIsAllowedAfter23AndAHalfHoursAndTheTierStepsUpToGoldAndResetsAfter47AndAHalf()
 	{
-		GameData daily = prepare(new ProgramRun()).gameData;
+		GameData daily = new ProgramRun().prepare(StoryState.Story4).gameData;
 		FieldInfo lastClaim = typeof(GameData).GetField("_lastUsedDaily", BindingFlags.NonPublic | BindingFlags.Instance);
 		Action<double> claimedHoursAgo = h => { lastClaim.SetValue(daily, DateTime.Now.AddHours(-h)); daily.checkDaily(); };
 
@@ -162,8 +116,8 @@ public class MenuTests
 	public void storeListsOnePackPerCardPackWithItsPriceAndABuyEndsCancelled()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
-		string output = run(program, Hub + "\ntap 190 63\nwait 4\nlook\ntap 295 221\nwait 2\nlook\ntap 96 504\nwait 2\nlook");
+		program.prepare(StoryState.Story4);
+		string output = program.runWithoutException(Hub + "\ntap 190 63\nwait 4\nlook\ntap 295 221\nwait 2\nlook\ntap 96 504\nwait 2\nlook");
 		string[] seen = looks(output);
 		for (int i = 1; i <= 3; i++)
 		{
@@ -184,12 +138,12 @@ public class MenuTests
 	public void anUnpaidPurchaseAndARestoreUnlockNothing()
 	{
 		ProgramRun program = new ProgramRun();
-		int before = prepare(program).cardDatabase.numberOfUnlockedGames;
-		string output = run(program, Hub + "\ntap 190 63\nwait 4\ntap 295 221\nwait 2\ntap 96 504\nwait 2" +
+		int before = program.prepare(StoryState.Story4).cardDatabase.numberOfUnlockedGames;
+		string output = program.runWithoutException(Hub + "\ntap 190 63\nwait 4\ntap 295 221\nwait 2\ntap 96 504\nwait 2" +
 			"\ntap 209 434\nwait 2\ntap 384 241\nwait 1\nlook\nquit");
 		Assert.Contains("[soomla] restore transactions: nothing to restore", output);
 		Assert.Contains("\"Restoring purchases...\"", looks(output)[0]);
-		CardDatabase cards = load(program).cardDatabase;
+		CardDatabase cards = program.load().cardDatabase;
 		Assert.Equal(before, cards.numberOfUnlockedGames);
 		Assert.Empty(cards.getUnlockedCardPacks());
 		Assert.Equal(0, cards.getGameInfo("DiveAway").unlocked);
@@ -201,8 +155,8 @@ public class MenuTests
 	public void aPurchaseEventUnlocksThePackCardsOnceThroughSoomlaManager()
 	{
 		ProgramRun program = new ProgramRun();
-		int before = prepare(program).cardDatabase.numberOfUnlockedGames;
-		CardDatabase cards = inSaveFolder(program, () =>
+		int before = program.prepare(StoryState.Story4).cardDatabase.numberOfUnlockedGames;
+		CardDatabase cards = program.inSaveFolder(() =>
 		{
 			if (!_storeStarted) SoomlaManager.instance.initialize();
 			_storeStarted = true;
@@ -216,7 +170,7 @@ public class MenuTests
 			Assert.Equal(1, cards.getGameInfo(game).unlocked);
 		Assert.Equal(1, cards.getCardPack(2).unlocked);
 
-		string[] seen = looks(run(program, Hub + "\ntap 190 63\nwait 4\nlook\ntap 96 504\nwait 2\ntap 700 140\nwait 6\nlook"));
+		string[] seen = looks(program.runWithoutException(Hub + "\ntap 190 63\nwait 4\nlook\ntap 96 504\nwait 2\ntap 700 140\nwait 6\nlook"));
 		Assert.Equal(1, count(seen[0], "\"Purchased\""));
 		Assert.Equal(2, count(seen[0], "\"$1.99\""));
 		Assert.Contains("\"" + (before + 4) + " of 94 collected\"", seen[1]);
@@ -226,18 +180,18 @@ public class MenuTests
 	public void optionsTogglesMuteAndUnmuteAndARestartKeepsThem()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
-		string[] seen = looks(run(program, Options + "\nlook\ntap 420 336\nwait 0.5\ntap 549 333\nwait 0.5\nlook\nquit"));
+		program.prepare(StoryState.Story4);
+		string[] seen = looks(program.runWithoutException(Options + "\nlook\ntap 420 336\nwait 0.5\ntap 549 333\nwait 0.5\nlook\nquit"));
 		Assert.Equal(0, count(seen[0], "Off_IconRED"));
 		Assert.Equal(2, count(seen[1], "Off_IconRED"));
-		GameData saved = load(program).gameData;
+		GameData saved = program.load().gameData;
 		Assert.True(saved.isSfxMuted);
 		Assert.True(saved.isMusicMuted);
 
-		seen = looks(run(program, Options + "\nlook\ntap 420 336\nwait 0.5\nlook\nquit"));
+		seen = looks(program.runWithoutException(Options + "\nlook\ntap 420 336\nwait 0.5\nlook\nquit"));
 		Assert.Equal(2, count(seen[0], "Off_IconRED"));
 		Assert.Equal(1, count(seen[1], "Off_IconRED"));
-		saved = load(program).gameData;
+		saved = program.load().gameData;
 		Assert.False(saved.isSfxMuted);
 		Assert.True(saved.isMusicMuted);
 	}
@@ -246,9 +200,9 @@ public class MenuTests
 	public void creditsScrollAndCloseOnATapOnEscapeAndThreeSecondsAfterTheEnd()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
+		program.prepare(StoryState.Story4);
 		const string credits = "\ntap 381 190\nwait 1";
-		string[] seen = looks(run(program, Options + credits + "\nlook\nwait 29\nlook\nwait 3.5\nlook" +
+		string[] seen = looks(program.runWithoutException(Options + credits + "\nlook\nwait 29\nlook\nwait 3.5\nlook" +
 			"\nkey escape\nwait 1\ntap 209 434\nwait 2" +	// the options box sways over time: open it afresh
 			credits + "\ntap 480 280\nwait 1\nlook" + credits + "\nkey escape\nwait 1\nlook"));
 		Assert.Contains("\"Name 1\"", seen[0]);
@@ -267,9 +221,9 @@ public class MenuTests
 	public void policiesShowTheLocalPageFromTheTitleAndTheOptionsWithoutARemoteRefresh()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program);
+		program.prepare(StoryState.Story4);
 		File.WriteAllText(Path.Combine(program.saveFolder, "eula_EN.htm"), "<html><head><title>Kept licence</title></head></html>");
-		string output = run(program, "wait 2\ntap 110 41\nwait 1\ntap 481 326\nwait 1\nlook\ntap 96 504\nwait 1\nlook" +
+		string output = program.runWithoutException("wait 2\ntap 110 41\nwait 1\ntap 481 326\nwait 1\nlook\ntap 96 504\nwait 1\nlook" +
 			"\ntap 813 74\nwait 3\ntap 209 434\nwait 2\ntap 583 246\nwait 1\nkey escape\nwait 1\nlook");
 		string[] seen = looks(output);
 		string page = Path.Combine(program.saveFolder, "pp_EN.htm");
@@ -286,7 +240,7 @@ public class MenuTests
 	[Fact]
 	public void aFreshGameKeepsTheCollectionStoreAndDailyShut()
 	{
-		string output = run(new ProgramRun(), "wait 2\ntap 493 110\ntap 813 74\nwait 3\nkey escape\nwait 3\nlook\ntap 700 140\nwait 4\nlook");
+		string output = new ProgramRun().runWithoutException("wait 2\ntap 493 110\ntap 813 74\nwait 3\nkey escape\nwait 3\nlook\ntap 700 140\nwait 4\nlook");
 		string[] seen = looks(output);
 		Assert.Contains("MenuItems_SpongeBob", seen[0]);
 		Assert.DoesNotContain("MenuItems_IAP", seen[0]);

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
+using static ProgramRun;
 
 // The microgames, reached as a player reaches them: a chapter-5 save whose last run rewarded the chosen games, so the
 // hub's lever deals them first, in that order, and then the one other pooled game (the filler). Saves are prepared
@@ -16,44 +14,26 @@ using Xunit;
 public class MicrogameTests
 {
 	static readonly string[] TO_ROUND = { "wait 2", "tap 813 74", "wait 5", "tap 480 300", "wait 7" };
-	static readonly object _saves = new object();
 
 	// pRun's save: chapter 5, the notice seen, every game a player can get unlocked, none played, only pOrder and
 	// pFiller pooled, and pOrder the newly rewarded games.
 	static void prepare(ProgramRun pRun, IEnumerable<string> pOrder, string pFiller)
 	{
-		lock (_saves)
+		pRun.prepare(StoryState.Story5, save =>
 		{
-			string before = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", pRun.saveFolder);
-			try
+			foreach (GameInfo game in save.cardDatabase.getAllGames())
 			{
-				SaveData save = SaveManager.instance.reset();
-				save.storyData._forceToStory(StoryState.Story5);
-				save.storyData.doStory();
-				save.gameData.logOpen();
-				foreach (GameInfo game in save.cardDatabase.getAllGames())
-				{
-					if (game.unlocked == 0 && !game.special) game.unlocked = 1;
-					game.isPooled = false;
-				}
-				save.cardDatabase.getGameInfo(pFiller).isPooled = true;
-				foreach (string name in pOrder)
-				{
-					GameInfo game = save.cardDatabase.getGameInfo(name);
-					game.isPooled = true;
-					save.cardDatabase.newlyRewardedGames.Add(game);
-				}
-				SaveManager.instance.save();
+				if (game.unlocked == 0 && !game.special) game.unlocked = 1;
+				game.isPooled = false;
 			}
-			finally { Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", before); }
-		}
-	}
-
-	static SaveData load(ProgramRun pRun)
-	{
-		using (FileStream file = File.OpenRead(Path.Combine(pRun.saveFolder, "saveInfo.dat")))
-			return (SaveData)new BinaryFormatter().Deserialize(file);
+			save.cardDatabase.getGameInfo(pFiller).isPooled = true;
+			foreach (string name in pOrder)
+			{
+				GameInfo game = save.cardDatabase.getGameInfo(name);
+				game.isPooled = true;
+				save.cardDatabase.newlyRewardedGames.Add(game);
+			}
+		});
 	}
 
 	// Deals pOrder (then pFiller), plays pInput from the first round's start, and checks that no script threw, that the
@@ -62,11 +42,9 @@ public class MicrogameTests
 	{
 		ProgramRun program = new ProgramRun();
 		prepare(program, pOrder, pFiller);
-		string output = program.run(TO_ROUND.Concat(pInput).Concat(new[] { "wait " + pSeconds, "quit" }).ToArray());
-		Assert.DoesNotContain("Exception", output);
-		string[] dealt = Regex.Matches(output, "^Name: (\\w+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
-		Assert.Equal(pOrder.Concat(new[] { pFiller }), dealt.Take(pOrder.Count + 1));
-		SaveData save = load(program);
+		string output = program.runWithoutException(TO_ROUND.Concat(pInput).Concat(new[] { "wait " + pSeconds, "quit" }).ToArray());
+		Assert.Equal(pOrder.Concat(new[] { pFiller }), dealt(output).Take(pOrder.Count + 1));
+		SaveData save = program.load();
 		foreach (string name in pOrder) Assert.True(save.cardDatabase.getGameInfo(name).wasPlayed, name + " reported no result");
 		return save;
 	}
@@ -118,7 +96,7 @@ public class MicrogameTests
 	{
 		ProgramRun probe = new ProgramRun();
 		prepare(probe, new string[0], "DontRead");
-		List<GameInfo> all = load(probe).cardDatabase.getAllGames().ToList();
+		List<GameInfo> all = probe.load().cardDatabase.getAllGames().ToList();
 		// Bonus and CrackScreen are no rounds: neither ever finishes nor ends its animation (they look like World's
 		// `_gameMod` overlays, which nothing sets). games.xml keeps them special and in no card pack, so no run deals them.
 		Assert.Equal(new[] { "Bonus", "CrackScreen" }, all.Where(g => g.special && !g.isIAP).Select(g => g.name).OrderBy(n => n));
@@ -227,11 +205,10 @@ public class MicrogameTests
 		IEnumerable<string> input = repeat(29, "tap 517 280").Concat(repeat(438, "wait 0.25")).Concat(repeat(29, "tap 517 280")).Concat(repeat(160, "wait 0.25"));
 		ProgramRun program = new ProgramRun();
 		prepare(program, order, "DontRead");
-		string output = program.run(TO_ROUND.Take(4).Concat(repeat(28, "wait 0.25")).Concat(input).Concat(new[] { "quit" }).ToArray());
-		Assert.DoesNotContain("Exception", output);
+		string output = program.runWithoutException(TO_ROUND.Take(4).Concat(repeat(28, "wait 0.25")).Concat(input).Concat(new[] { "quit" }).ToArray());
 		List<Tuple<string, double>> dealt = dealtAt(output);
 		Assert.Equal(order.Concat(new[] { "DontRead" }), dealt.Take(order.Length + 1).Select(d => d.Item1));
-		SaveData save = load(program);
+		SaveData save = program.load();
 		Assert.True(save.cardDatabase.getGameInfo("WakeSquidward").wasWon);
 		Assert.Equal(1, save.gameData.session.lives);					// the first and the last sleeper lost
 		Assert.Equal(2f, save.gameData.session.difficultyPhase);

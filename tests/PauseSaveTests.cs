@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Xunit;
+using static ProgramRun;
 
 // Pause, resume and quit a run; focus and interruptions; the native receiver's addresses; the saved game.
 public class PauseSaveTests
@@ -15,21 +16,12 @@ public class PauseSaveTests
 
 	static string[] cmds(string[] pStart, params string[] pMore) { return pStart.Concat(pMore).ToArray(); }
 
-	// What each `look` printed, in order (index 0 is what came before the first look).
-	static string[] looks(string pOutput) { return Regex.Split(pOutput, "^> look$", RegexOptions.Multiline); }
-
 	// Width of the round's timer bar in a look's text.
 	static int timer(string pLook)
 	{
 		Match m = Regex.Match(pLook, @"^\w+_Inside \[-?\d+,-?\d+ (\d+)x", RegexOptions.Multiline);
 		Assert.True(m.Success, "no timer bar in:\n" + pLook);
 		return int.Parse(m.Groups[1].Value);
-	}
-
-	static SaveData readSave(ProgramRun pRun)
-	{
-		using (FileStream file = File.OpenRead(Path.Combine(pRun.saveFolder, "saveInfo.dat")))
-			return (SaveData)new BinaryFormatter().Deserialize(file);
 	}
 
 	static void writeSave(ProgramRun pRun, SaveData pData)
@@ -52,33 +44,31 @@ public class PauseSaveTests
 		string[] c = cmds(TO_ROUND, "look", PAUSE, "wait 1", "look", "wait 15", "look", "key escape", "wait 1", "look",
 			"wait 25", "key escape", "wait 1", "look", RESUME, "wait 2", "look");
 		int pause = TO_ROUND.Length + 1, resume = pause + 5, escape = resume + 4;
-		string output = new ProgramRun().run(c);
+		string output = new ProgramRun().runWithoutException(c);
 		string[] l = looks(output);
 
-		Assert.DoesNotContain("\"Paused\"", l[1]);
+		Assert.DoesNotContain("\"Paused\"", l[0]);
+		Assert.Contains("\"Paused\"", l[1]);
 		Assert.Contains("\"Paused\"", l[2]);
-		Assert.Contains("\"Paused\"", l[3]);
-		Assert.Equal(timer(l[2]), timer(l[3]));		// time stands while the menu is up
+		Assert.Equal(timer(l[1]), timer(l[2]));		// time stands while the menu is up
 		Assert.Equal(0, gamesLoaded(output, c, pause, resume));
-		Assert.DoesNotContain("\"Paused\"", l[4]);	// Escape resumes and the round goes on
+		Assert.DoesNotContain("\"Paused\"", l[3]);	// Escape resumes and the round goes on
 		Assert.True(gamesLoaded(output, c, resume, escape) > 0);
-		Assert.Contains("\"Paused\"", l[5]);		// Escape pauses too
-		Assert.DoesNotContain("\"Paused\"", l[6]);	// and the menu's back button resumes
-		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("\"Paused\"", l[4]);		// Escape pauses too
+		Assert.DoesNotContain("\"Paused\"", l[5]);	// and the menu's back button resumes
 	}
 
 	[Fact]
 	public void endButtonLeavesTheRunToItsGameover()
 	{
-		string output = new ProgramRun().run(cmds(TO_ROUND, "key escape", "wait 1", END_GAME, "wait 7", "look"));
+		string output = new ProgramRun().runWithoutException(cmds(TO_ROUND, "key escape", "wait 1", END_GAME, "wait 7", "look"));
 		string[] l = looks(output);
 
 		Assert.Contains("missionAbandoned UserAction", output);
-		Assert.DoesNotContain("\"Paused\"", l[1]);
-		Assert.DoesNotContain("pause [", l[1]);
-		Assert.Contains("\"Replay\"", l[1]);
-		Assert.Contains("\"Menu\"", l[1]);
-		Assert.DoesNotContain("Exception", output);
+		Assert.DoesNotContain("\"Paused\"", l[0]);
+		Assert.DoesNotContain("pause [", l[0]);
+		Assert.Contains("\"Replay\"", l[0]);
+		Assert.Contains("\"Menu\"", l[0]);
 	}
 
 	[Fact]
@@ -88,23 +78,22 @@ public class PauseSaveTests
 			"look", "focus off", "wait 1", "look", "focus on", "wait 10", "look", "key escape", "wait 25",
 			"pause on", "wait 1", "look", "pause off", "wait 10", "look", "tap 480 20", "wait 2", "look");
 		int focusOff = TO_HUB.Length + 7, resume = focusOff + 6, interrupt = resume + 2, tap = interrupt + 6;
-		string output = new ProgramRun().run(c);
+		string output = new ProgramRun().runWithoutException(c);
 		string[] l = looks(output);
 
 		// Back in the hub the daily button checks the daily reward again.
 		Assert.Matches(@"^> focus on\nOnApplicationFocus: True\nDaily hours: ", output.Substring(output.IndexOf("> focus on")));
 
-		Assert.DoesNotContain("\"Paused\"", l[1]);
-		Assert.Contains("\"Paused\"", l[2]);		// focus lost during play: the menu opens
-		Assert.Contains("\"Paused\"", l[3]);		// focus back leaves the menu's pause
-		Assert.Equal(timer(l[2]), timer(l[3]));
+		Assert.DoesNotContain("\"Paused\"", l[0]);
+		Assert.Contains("\"Paused\"", l[1]);		// focus lost during play: the menu opens
+		Assert.Contains("\"Paused\"", l[2]);		// focus back leaves the menu's pause
+		Assert.Equal(timer(l[1]), timer(l[2]));
 		Assert.Equal(0, gamesLoaded(output, c, focusOff, resume));
 		Assert.True(gamesLoaded(output, c, resume, interrupt) > 0);
-		Assert.Contains("\"Paused\"", l[4]);		// interrupted: the menu opens
-		Assert.Contains("\"Paused\"", l[5]);		// and stays when the interruption ends
+		Assert.Contains("\"Paused\"", l[3]);		// interrupted: the menu opens
+		Assert.Contains("\"Paused\"", l[4]);		// and stays when the interruption ends
 		Assert.Equal(0, gamesLoaded(output, c, interrupt, tap));
-		Assert.DoesNotContain("\"Paused\"", l[6]);	// a tap beside the menu resumes
-		Assert.DoesNotContain("Exception", output);
+		Assert.DoesNotContain("\"Paused\"", l[5]);	// a tap beside the menu resumes
 	}
 
 	[Fact]
@@ -113,49 +102,46 @@ public class PauseSaveTests
 		string[] c = cmds(TO_ROUND, PAUSE, "wait 1", "look", "focus off", "focus on", "wait 5", "look",
 			"pause on", "pause off", "wait 5", "look", "tap 480 20", "wait 25");
 		int pause = TO_ROUND.Length, resume = pause + 11;
-		string output = new ProgramRun().run(c);
+		string output = new ProgramRun().runWithoutException(c);
 		string[] l = looks(output);
 
-		Assert.Equal(timer(l[1]), timer(l[2]));
-		Assert.Equal(timer(l[1]), timer(l[3]));
-		Assert.Contains("\"Paused\"", l[3]);
+		Assert.Equal(timer(l[0]), timer(l[1]));
+		Assert.Equal(timer(l[0]), timer(l[2]));
+		Assert.Contains("\"Paused\"", l[2]);
 		Assert.Equal(0, gamesLoaded(output, c, pause, resume));
 		Assert.True(gamesLoaded(output, c, resume, c.Length) > 0);
-		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
 	public void openedAddressesLeadToTheStoreOrTheTitle()
 	{
-		string output = new ProgramRun().run(cmds(TO_HUB, "open exampleapp://iap", "wait 3", "look", "tap 96 504", "wait 3", "look",
+		string output = new ProgramRun().runWithoutException(cmds(TO_HUB, "open exampleapp://iap", "wait 3", "look", "tap 96 504", "wait 3", "look",
 			"open exampleapp://title", "wait 3", "look", "open exampleapp://elsewhere", "wait 1", "look"));
 		string[] l = looks(output);
 
 		Assert.Contains("[WMNativeReceiver](onOpenURL) exampleapp://iap", output);
-		Assert.Contains("\"Card Pack 1\"", l[1]);
-		Assert.DoesNotContain("\"Card Pack 1\"", l[2]);
-		Assert.Contains("MenuItems_Leaderboard", l[2]);
-		Assert.Contains("\"Play\"", l[3]);
-		Assert.DoesNotContain("MenuItems_Leaderboard", l[3]);
-		Assert.Contains("\"Play\"", l[4]);		// any other address is ignored
-		Assert.DoesNotContain("\"Card Pack 1\"", l[4]);
-		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("\"Card Pack 1\"", l[0]);
+		Assert.DoesNotContain("\"Card Pack 1\"", l[1]);
+		Assert.Contains("MenuItems_Leaderboard", l[1]);
+		Assert.Contains("\"Play\"", l[2]);
+		Assert.DoesNotContain("MenuItems_Leaderboard", l[2]);
+		Assert.Contains("\"Play\"", l[3]);		// any other address is ignored
+		Assert.DoesNotContain("\"Card Pack 1\"", l[3]);
 	}
 
 	[Fact]
 	public void anAddressOpenedDuringARoundEndsTheRoundAndANewOneStarts()
 	{
-		string output = new ProgramRun().run(cmds(TO_ROUND, "focus off", "pause on", "open exampleapp://title", "pause off", "focus on",
+		string output = new ProgramRun().runWithoutException(cmds(TO_ROUND, "focus off", "pause on", "open exampleapp://title", "pause off", "focus on",
 			"wait 10", "look", "tap 813 74", "wait 4", "tap 495 317", "wait 9", "look"));
 		string[] l = looks(output);
 		string onTitle = output.Substring(output.IndexOf("> open"), output.IndexOf("> tap 813 74", output.IndexOf("> open")) - output.IndexOf("> open"));
 
-		Assert.Contains("\"Play\"", l[1]);
-		Assert.DoesNotContain("pause [", l[1]);
-		Assert.DoesNotMatch(@"(?m)^(\d{3}_(?!icon)|Minigame)", l[1]);	// nothing of the round's game is left on the title
+		Assert.Contains("\"Play\"", l[0]);
+		Assert.DoesNotContain("pause [", l[0]);
+		Assert.DoesNotMatch(@"(?m)^(\d{3}_(?!icon)|Minigame)", l[0]);	// nothing of the round's game is left on the title
 		Assert.DoesNotContain("Loading game", onTitle);	// and the round does not go on behind it
-		Assert.Contains("pause [", l[2]);
-		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("pause [", l[1]);
 	}
 
 	[Fact]
@@ -163,24 +149,23 @@ public class PauseSaveTests
 	{
 		ProgramRun program = new ProgramRun();
 		// Leaving the title sets the story going; only quitting saves that.
-		string first = program.run(cmds(TO_HUB, "quit"));
+		string first = program.runWithoutException(cmds(TO_HUB, "quit"));
 		Assert.Contains("Save: Save file not found.", first);
-		Assert.Equal(StoryState.Story1, readSave(program).storyData.storyState);
+		Assert.Equal(StoryState.Story1, program.load().storyData.storyState);
 
-		string second = program.run("wait 3", "look", "tap 813 74", "wait 4", "look", "tap 495 317", "wait 9", PAUSE, "wait 1",
+		string second = program.runWithoutException("wait 3", "look", "tap 813 74", "wait 4", "look", "tap 495 317", "wait 9", PAUSE, "wait 1",
 			"tap 391 301", "wait 1", "tap 576 302", "wait 1", "look");
 		string[] l = looks(second);
 		Assert.Contains("Save: Loaded Save.", second);
-		Assert.DoesNotContain("This game offers optional in-app purchases.", l[1]);
-		Assert.DoesNotContain("\"Skip\"", l[2]);		// no cutscene again: straight to the hub
-		Assert.Contains("MenuItems_Leaderboard", l[2]);
-		Assert.Equal(2, Regex.Matches(l[3], "^Off_IconRED", RegexOptions.Multiline).Count);
+		Assert.DoesNotContain("This game offers optional in-app purchases.", l[0]);
+		Assert.DoesNotContain("\"Skip\"", l[1]);		// no cutscene again: straight to the hub
+		Assert.Contains("MenuItems_Leaderboard", l[1]);
+		Assert.Equal(2, Regex.Matches(l[2], "^Off_IconRED", RegexOptions.Multiline).Count);
 
-		string third = program.run(cmds(new[] { "wait 3", "tap 813 74", "wait 4", "tap 495 317", "wait 9" }, PAUSE, "wait 1", "look"));
-		Assert.Equal(2, Regex.Matches(looks(third)[1], "^Off_IconRED", RegexOptions.Multiline).Count);
-		SaveData save = readSave(program);
+		string third = program.runWithoutException(cmds(new[] { "wait 3", "tap 813 74", "wait 4", "tap 495 317", "wait 9" }, PAUSE, "wait 1", "look"));
+		Assert.Equal(2, Regex.Matches(looks(third)[0], "^Off_IconRED", RegexOptions.Multiline).Count);
+		SaveData save = program.load();
 		Assert.True(save.gameData.isSfxMuted && save.gameData.isMusicMuted);
-		Assert.DoesNotContain("Exception", first + second + third);
 	}
 
 	[Fact]
@@ -188,7 +173,7 @@ public class PauseSaveTests
 	{
 		ProgramRun program = new ProgramRun();
 		program.run(cmds(TO_ROUND, "quit"));
-		SaveData save = readSave(program);
+		SaveData save = program.load();
 		int games = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/games.xml")).Split("<key ").Length - 1;
 		Assert.Equal(games, save.cardDatabase.numberOfGames);
 		Assert.NotEmpty(save.cardDatabase.getPlaylists());
@@ -203,14 +188,13 @@ public class PauseSaveTests
 		save.tutorialData.advanceTutorialTo(TutorialState.Completed);
 		writeSave(program, save);
 
-		string output = program.run("wait 3", "tap 813 74", "wait 4", "tap 702 423", "wait 3", "look", "quit");
+		string output = program.runWithoutException("wait 3", "tap 813 74", "wait 4", "tap 702 423", "wait 3", "look", "quit");
 		Assert.Contains("Save: Loaded Save.", output);
 		Assert.Matches(@"Daily hours: (0\.|\d(\.\d+)?E-)", output);	// the daily reward was used just now
-		Assert.Contains("\"ZZZ\"", looks(output)[1]);
-		Assert.Matches("\"9.999\"", looks(output)[1]);
-		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("\"ZZZ\"", looks(output)[0]);
+		Assert.Matches("\"9.999\"", looks(output)[0]);
 
-		SaveData again = readSave(program);
+		SaveData again = program.load();
 		Assert.Equal(StoryState.Story1, again.storyData.storyState);
 		Assert.Equal(unlocked, again.cardDatabase.numberOfUnlockedGames);
 		Assert.Equal(4321, again.cardDatabase.getPlaylists().Max(p => p.highscore));

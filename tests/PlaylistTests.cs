@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static ProgramRun;
 
 // Playlists and all-stars, from the hub's Patrick button. Saves are prepared in-process with the program's own
 // SaveManager (statics shared with the engine tests, hence the collection): the story forced to the chapter that
@@ -21,28 +22,12 @@ public class PlaylistTests
 	static readonly int[] DO_NOTHING = { 580, 352 }, JELLY = { 771, 325 }, SQUIDWARD = { 188, 325 }, BUBBLE = { 381, 352 },
 		ANGEL = { 941, 274 }, SANDY = { 20, 274 };
 
-	static void prepare(ProgramRun pRun, StoryState pStory, Action<SaveData> pChange)
-	{
-		string before = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", pRun.saveFolder);
-		try
-		{
-			SaveData save = SaveManager.instance.reset();
-			save.storyData._forceToStory(pStory);
-			save.storyData.doStory();
-			save.gameData.logOpen();
-			pChange(save);
-			SaveManager.instance.save();
-		}
-		finally { Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", before); }
-	}
-
 	// Story3A, with three Stop games won as well; pLists fills playlists 1, 2.. with SIX_GAMES
 	// and these best scores.
 	static ProgramRun playlistsSave(params int[] pLists)
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program, StoryState.Story3A, save =>
+		program.prepare(StoryState.Story3A, save =>
 		{
 			save.cardDatabase.unlockGames("DoNothing", "DontTouchJelly", "DontWakeSandy");
 			IList<PlaylistInfo> lists = save.cardDatabase.getPlaylists();
@@ -57,9 +42,7 @@ public class PlaylistTests
 
 	static string run(ProgramRun pRun, params IEnumerable<string>[] pCommands)
 	{
-		string output = pRun.run(pCommands.SelectMany(c => c).Concat(new[] { "quit" }).ToArray());
-		Assert.DoesNotContain("Exception", output);
-		return output;
+		return pRun.runWithoutException(pCommands.SelectMany(c => c).Concat(new[] { "quit" }).ToArray());
 	}
 
 	static string[] c(params string[] pCommands) { return pCommands; }
@@ -73,19 +56,6 @@ public class PlaylistTests
 
 	// A swipe to the left along the places, which brings the next free place under (772,92).
 	static readonly string[] SLIDE_PLACES = { "down 700 100", "move 650 100", "move 500 100", "move 300 100", "up 300 100", "wait 1" };
-
-	// What each `look` printed, in order.
-	static string[] looks(string pOutput)
-	{
-		return Regex.Split(pOutput, "^> look\n", RegexOptions.Multiline).Skip(1)
-			.Select(s => Regex.Split(s, "^> ", RegexOptions.Multiline)[0]).ToArray();
-	}
-
-	// The games the World dealt, in order.
-	static string[] dealt(string pOutput)
-	{
-		return Regex.Matches(pOutput, "^Name: (\\w+)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
-	}
 
 	// The best score on a chosen playlist or all-star card.
 	static int cardBest(string pLook)
@@ -137,7 +107,7 @@ public class PlaylistTests
 		Assert.Equal(result[0], cardBest(shown[0]));
 		Assert.Contains("[analytics] playlist playlistEdit 1", output);
 		Assert.DoesNotContain("\"Do Nothing\"", shown[1]);
-		Assert.Equal(2, Regex.Matches(shown[1], "TikiIslandFont \"Blow Bubble\"").Count);
+		Assert.Equal(2, count(shown[1], "TikiIslandFont \"Blow Bubble\""));
 		Assert.Equal(0, cardBest(shown[1]));
 		Assert.Contains("[analytics] playlist playlistRemove 1", output);
 		Assert.Contains("Create: 1", run(program, TO_PLAYLISTS, c("tap 335 300", "wait 2")));
@@ -147,7 +117,7 @@ public class PlaylistTests
 	public void allstarListIsPlayedToItsGameover()
 	{
 		ProgramRun program = new ProgramRun();
-		prepare(program, StoryState.Story5, save => save.cardDatabase.unlockAllStarCards("allstar.sandy"));
+		program.prepare(StoryState.Story5, save => save.cardDatabase.unlockAllStarCards("allstar.sandy"));
 		string[] sandy = { "MeetSandy", "FightSandy", "DontWakeSandy", "DontFall", "JumpHole" };
 
 		// Played from its card, to the gameover, again, and back to the all-stars.
@@ -199,10 +169,10 @@ public class PlaylistTests
 			drag(DO_NOTHING, 588, 116), c("look"));
 		string[] shown = looks(output);
 		Assert.Contains("A playlist can hold only two do-nothing games.", shown[0]);
-		Assert.Equal(2, Regex.Matches(shown[0], "TikiIslandFont \"Do Nothing\"").Count);	// the card on top and place 1
-		Assert.Equal(3, Regex.Matches(shown[1], "TikiIslandFont \"Do Nothing\"").Count);
-		Assert.Single(Regex.Matches(shown[1], "TikiIslandFont \"Don't Touch Jelly\""));
-		Assert.Equal(2, Regex.Matches(shown[1], "TikiIslandFont \"Wake Squidward\"").Count);
+		Assert.Equal(2, count(shown[0], "TikiIslandFont \"Do Nothing\""));	// the card on top and place 1
+		Assert.Equal(3, count(shown[1], "TikiIslandFont \"Do Nothing\""));
+		Assert.Equal(1, count(shown[1], "TikiIslandFont \"Don't Touch Jelly\""));
+		Assert.Equal(2, count(shown[1], "TikiIslandFont \"Wake Squidward\""));
 	}
 
 	[Fact]

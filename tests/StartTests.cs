@@ -1,5 +1,6 @@
 using System.IO;
 using Xunit;
+using static ProgramRun;
 
 public class StartTests
 {
@@ -9,20 +10,19 @@ public class StartTests
 	public void firstStartShowsTheNoticeWhoseOkSavesThenEscapeOffersToQuit()
 	{
 		ProgramRun program = new ProgramRun();
-		string output = program.run("wait 2", "look", "tap 474 111", "wait 1", "key escape", "wait 1", "look",
+		string output = program.runWithoutException("wait 2", "look", "tap 474 111", "wait 1", "key escape", "wait 1", "look",
 			"tap 386 90", "wait 1", "look", "key escape", "wait 1", "tap 570 93", "look");
 
 		Assert.Contains("Save: Save file not found.", output);
-		string[] looks = output.Split("> look");
-		Assert.Contains(NOTICE, looks[1]);
-		Assert.Contains("\"Play\"", looks[1]);
+		string[] seen = looks(output);
+		Assert.Contains(NOTICE, seen[0]);
+		Assert.Contains("\"Play\"", seen[0]);
 		Assert.True(File.Exists(Path.Combine(program.saveFolder, "saveInfo.dat")));
-		Assert.DoesNotContain(NOTICE, looks[2]);
-		Assert.Contains("Quit the game?", looks[2]);
-		Assert.DoesNotContain("Quit the game?", looks[3]);
+		Assert.DoesNotContain(NOTICE, seen[1]);
+		Assert.Contains("Quit the game?", seen[1]);
+		Assert.DoesNotContain("Quit the game?", seen[2]);
 		// OK on the quit dialog ends the program before the last look.
-		Assert.Equal(4, looks.Length);
-		Assert.DoesNotContain("Exception", output);
+		Assert.Equal(3, seen.Length);
 
 		string second = program.run("wait 2", "look");
 		Assert.Contains("Save: Loaded Save.", second);

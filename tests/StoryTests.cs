@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -18,20 +16,16 @@ public class StoryTests
 	// where the batch's output ends.
 	sealed class Player
 	{
-		public readonly string saveFolder;
+		public readonly ProgramRun program;
 		public readonly List<string> log = new List<string>();
 		public readonly StringBuilder errors = new StringBuilder();
 		Process _process;
 		int _batch;
 
-		public Player(string pSaveFolder = null)
+		public Player(ProgramRun pProgram = null)
 		{
-			saveFolder = pSaveFolder ?? new ProgramRun().saveFolder;
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"));
-			info.RedirectStandardInput = info.RedirectStandardOutput = info.RedirectStandardError = true;
-			info.WorkingDirectory = AppContext.BaseDirectory;
-			info.Environment["PERSISTENT_DATA_PATH"] = saveFolder;
-			_process = Process.Start(info);
+			program = pProgram ?? new ProgramRun();
+			_process = program.start();
 			_process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errors) errors.AppendLine(e.Data); };
 			_process.BeginErrorReadLine();
 		}
@@ -283,12 +277,6 @@ public class StoryTests
 		Assert.True(shows(lines, "Leaderboard1"));
 	}
 
-	static SaveData load(Player p)
-	{
-		using (FileStream file = File.OpenRead(Path.Combine(p.saveFolder, "saveInfo.dat")))
-			return (SaveData)new BinaryFormatter().Deserialize(file);
-	}
-
 	[Fact]
 	public void storyModeFromTheTitle()
 	{
@@ -364,13 +352,13 @@ public class StoryTests
 		// Quit saves: the save holds the chapter and the scores, and a second start goes to the hub with no cutscene.
 		p.quit();
 		Assert.DoesNotContain("Exception", p.errors.ToString());
-		SaveData save = load(p);
+		SaveData save = p.program.load();
 		Assert.True(save.storyData.storyState >= StoryState.Story2, save.storyData.storyState.ToString());
 		Assert.False(save.storyData.isStoryReady());
 		Assert.Equal(runs, save.gameData.sessionsPlayed);	// one session each pull of the lever and each Replay
 		Assert.Equal(names, save.gameData.highScores.Select(h => h.name));
 		Assert.True(save.cardDatabase.getGameInfo("LaunchViking").unlocked > 0, "the award card is not unlocked");
-		Player again = new Player(p.saveFolder);
+		Player again = new Player(p.program);
 		again.send("wait 3");
 		again.send(tapOn(again, "TikiIslandFont", "Play"), "wait 1");
 		Assert.Empty(toHub(again));
@@ -389,8 +377,8 @@ public class StoryTests
 		p.send(tapOn(p, "TikiIslandFont", "Play"), "wait 3");
 		Assert.True(shows(p.send("look"), "S01"));
 		p.quit();
-		Assert.Equal(StoryState.Story1, load(p).storyData.storyState);
-		Player again = new Player(p.saveFolder);
+		Assert.Equal(StoryState.Story1, p.program.load().storyData.storyState);
+		Player again = new Player(p.program);
 		again.send("wait 3");
 		again.send(tapOn(again, "TikiIslandFont", "Play"), "wait 1");
 		Assert.Empty(toHub(again));

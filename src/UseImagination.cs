@@ -41,7 +41,7 @@ public class UseImagination : Game
 			return;
 		}
 
-		RalnoTec.instance.sound.playClip("spongebob_wumboware_nosesqueak2", 1f, true, false, false, 1f);
+		RalnoTec.instance.sound.playClip("boingv1", 1f, true, false, false, 1f);
 		if (--_tapsToWin <= 0)
 		{
 			RalnoTec.instance.setBool("bool_game_win", true);

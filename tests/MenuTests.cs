@@ -45,7 +45,7 @@ public class MenuTests
 		Assert.Contains("075_icon", seen[3]);
 		Assert.DoesNotContain("075_icon", seen[0]);
 		Assert.DoesNotContain("collected\"", seen[4]);
-		Assert.Contains("MenuItems_SpongeBob", seen[4]);
+		Assert.Contains("MenuItems_Patrick", seen[4]);
 		Assert.Contains("\"This card comes in a card pack from the store.\"", seen[5]);
 		Assert.Contains("\"Go to Store\"", seen[5]);
 		Assert.Contains("\"Card Pack 3\"", seen[6]);
@@ -242,7 +242,7 @@ public class MenuTests
 	{
 		string output = new ProgramRun().runWithoutException("wait 2\ntap 493 110\ntap 813 74\nwait 3\nkey escape\nwait 3\nlook\ntap 700 140\nwait 4\nlook");
 		string[] seen = looks(output);
-		Assert.Contains("MenuItems_SpongeBob", seen[0]);
+		Assert.Contains("MenuItems_Patrick", seen[0]);
 		Assert.DoesNotContain("MenuItems_IAP", seen[0]);
 		Assert.DoesNotContain("MenuItems_Daily", seen[0]);
 		Assert.DoesNotContain("STORY:", output);

@@ -124,7 +124,7 @@ public class StoryTests
 					if (item.text == "Faster!") faster = true;
 					if (Regex.IsMatch(item.text, "^\\d+$")) round.score = Math.Max(round.score, int.Parse(item.text));
 				}
-				round.lost = Math.Max(round.lost, items(lines).Count(i => i.name == "TransitorySpongebob" && i.w < 50));	// at its size
+				round.lost = Math.Max(round.lost, items(lines).Count(i => i.name.StartsWith("Transitory") && i.w < 50));	// at its size
 				if (round.game != null && shows(lines, "Frame_Middle")) break;
 			}
 			if (faster) phase++;

@@ -5,7 +5,8 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static readonly System.Random _random = new System.Random();
+		// A fixed seed, so that a run given the same commands repeats (frames are fixed too).
+		private static readonly System.Random _random = new System.Random(1);
 
 		// both ends included
 		public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }

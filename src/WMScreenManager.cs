@@ -32,12 +32,14 @@ public class WMScreenManager
 
 	/// <summary>
 	/// Key/value params reach the screen's _init. An id already open is not rebuilt; it is only
-	/// brought back on top.
+	/// brought back on top. A transition still open is closed and built anew, so it leads to the
+	/// destination in the new params.
 	/// </summary>
 	public void openScreen(string pId, bool pAnimate = true, params object[] pParams)
 	{
 		ScreenBase screen = _getOpenScreen(pId);
-		if (screen != null)
+		if (screen is ScreenTransition) screen.close(false);
+		else if (screen != null)
 		{
 			_screens.Remove(screen);
 			_screens.Add(screen);

@@ -385,4 +385,22 @@ public class StoryTests
 		again.quit();
 		Assert.DoesNotContain("Exception", p.errors.ToString() + again.errors.ToString());
 	}
+
+	[Fact]
+	public void anEarlySkipStillLeadsToTheHub()
+	{
+		// Skip tapped in the first frame it is in place, while the bubble transition that opened the cutscene is still
+		// on screen, leads to the hub.
+		Player p = new Player();
+		p.send("wait 3");
+		p.send(tapOn(p, "TikiIslandFont", "OK"), "wait 1");
+		p.send(tapOn(p, "TikiIslandFont", "Play"));
+		Item skip = null;
+		for (int f = 0; f < 180 && (skip == null || skip.y < 400); f++) skip = find(p.send("wait 0.0167", "look"), "TikiIslandFont", "Skip");
+		Assert.True(shows(p.send("look"), "Story Transition"), "the transition has gone");
+		List<string> lines = p.send(tap(skip), "wait 2", "look");
+		Assert.True(shows(lines, "WumboMaster") && shows(lines, "MenuItems_Leaderboard"), "no hub");
+		p.quit();
+		Assert.DoesNotContain("Exception", p.errors.ToString());
+	}
 }

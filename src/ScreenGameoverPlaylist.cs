@@ -140,11 +140,11 @@ public class ScreenGameoverPlaylist : ScreenBase
 
         TextElement lTextScore = _scoreTray.addElement<TextElement>(new TextElement("asset", "TitleGothicFont", "text", "0", "x", 0.9f, "y", -0.45f, "scale", _baseTextScaleScore, "anchor", TextAnchor.MiddleLeft));
         lTextScore.sortingLayerName = "Midground 4";
-        float playTimeSeconds = SaveManager.instance.saveData.gameData.session.totalGameSeconds;
+        float playTimeSeconds = Mathf.Round(SaveManager.instance.saveData.gameData.session.totalGameSeconds);
         // Play time is shown as zero-padded mm:ss, for example 125.4 seconds gives "02:05".
         // Minutes are not capped, so runs of an hour or more show three or more digits.
         int minutes = Mathf.FloorToInt(playTimeSeconds / 60F);
-        // Seconds are rounded, not floored, so 59.6 seconds gives 60 and the text reads "00:60".
+        // The time is rounded to whole seconds first, so 59.6 seconds gives "01:00".
         int seconds = Mathf.RoundToInt((playTimeSeconds % 60F));
         string minutesString = minutes.ToString();
         string secondsString = seconds.ToString();

@@ -103,7 +103,7 @@ public class ScreenGameoverAllstar : ScreenBase
         // The best-score text starts at scale 0 and grows to its label's scale in 0.2 s, the same
         // pop used later for a new best.
         _textHighScore.renderable.scaleX = _textHighScore.renderable.scaleY = 0;
-        _tween.tween(_textHighScore.renderable, 0.2f, WMTweener.tweenDict("scaleX", _baseHighScoreScale, "scaleY", _baseHighScoreScale));
+        _tween.tween(_textHighScore.renderable, 0.2f, WMTweener.tweenDict(new { scaleX = _baseHighScoreScale, scaleY = _baseHighScoreScale }));
      
         if (info != null)
         {
@@ -284,7 +284,7 @@ public class ScreenGameoverAllstar : ScreenBase
                 RalnoTec.instance.sound.playClip("WB_085_EN");
 
                 _textHighScore.renderable.scaleX = _textHighScore.renderable.scaleY = 0;
-                _tween.tween(_textHighScore.renderable, 0.2f, WMTweener.tweenDict("scaleX", _baseHighScoreScale, "scaleY", _baseHighScoreScale));
+                _tween.tween(_textHighScore.renderable, 0.2f, WMTweener.tweenDict(new { scaleX = _baseHighScoreScale, scaleY = _baseHighScoreScale }));
                 _textHighScore.setText(Mathf.Round((float)info.highscore).ToString());
             }
 
@@ -435,9 +435,9 @@ public class ScreenGameoverAllstar : ScreenBase
     private void _showButtons()
     {
         // The tray drops in to 0, dips to -2, then settles back at 0, a 0.6 s bounce in total.
-        _tween.tween(_tray.pos, 0.3f, WMTweener.tweenDict("x", 0f, "y", 0f), true, "easeIn");
-        _tween.tween(_tray.pos, 0.15f, WMTweener.tweenDict("x", 0f, "y", -2f), false, "easeOut");
-        _tween.tween(_tray.pos, 0.15f, WMTweener.tweenDict("x", 0f, "y", 0f), false, "easeIn");
+        _tween.tween(_tray.pos, 0.3f, WMTweener.tweenDict(new { x = 0f, y = 0f }), true, "easeIn");
+        _tween.tween(_tray.pos, 0.15f, WMTweener.tweenDict(new { x = 0f, y = -2f }), false, "easeOut");
+        _tween.tween(_tray.pos, 0.15f, WMTweener.tweenDict(new { x = 0f, y = 0f }), false, "easeIn");
 
 
         _tween.tween(_lightningTray.renderable, 0.35f, WMTweener.tweenDict(new { scaleX = 0.6f, scaleY = 0.6f }), true, "easeIn", 0f, "scale");

@@ -24,16 +24,18 @@ public class WMTweener
 		}
 		
 		/// <summary>
-		/// Builds a destination map from alternating name/value pairs, e.g. ("x", 5, "y", 2). A
-		/// trailing odd argument is ignored, and a repeated name throws.
+		/// Builds a destination map from alternating name/value pairs, e.g. ("x", 5, "y", 2), or from
+		/// an anonymous object's properties, e.g. (new { x = 5f, y = 2f }), read as
+		/// WMUtils.paramsToStringObjectDictionary reads them: a trailing odd argument is ignored, and
+		/// a repeated name keeps the last value.
 		/// </summary>
 		public static Dictionary<string, float> tweenDict(params object[] pArgs)
 		{
 			Dictionary<string, float> dict;
 			dict = new Dictionary<string, float>();
-			for(int i = 0; i < pArgs.Length - 1; i += 2)
+			foreach(KeyValuePair<string, object> entry in WMUtils.paramsToStringObjectDictionary(pArgs))
 			{
-				dict.Add(System.Convert.ToString(pArgs[i]), System.Convert.ToSingle(pArgs[i+1]));
+				dict.Add(entry.Key, System.Convert.ToSingle(entry.Value));
 			}
 			return dict;
 		}

@@ -61,7 +61,7 @@ public class MenuTests
 		string[] seen = looks(first);
 		Assert.Contains("MenuItems_Daily", seen[0]);
 		Assert.Contains("\"Daily Bonus\"", seen[1]);
-		Assert.Contains("\"Today: None. Tomorrow: Silver.\"", seen[1]);
+		Assert.Contains("\"Yesterday: None. Tomorrow: Silver.\"", seen[1]);
 		Assert.DoesNotContain("MenuItems_Daily", seen[2]);
 		Assert.DoesNotContain("Daily Bonus", seen[2]);
 		GameData saved = program.load().gameData;

@@ -123,6 +123,11 @@ public static class Host
 				GameObject.Find("WMNativeReceiver").SendMessage("onOpenURL", rest);
 				frames(1);
 				break;
+			case "native":
+				// Any message the phone sends the native receiver: its name, then its argument where it takes one.
+				GameObject.Find("WMNativeReceiver").SendMessage(args[1], rest.Substring(args[1].Length).Trim());
+				frames(1);
+				break;
 			case "look": look(pOutput); break;
 			case "quit": EnginePlayer.quit(); break;
 			default: throw new FormatException();

@@ -358,6 +358,7 @@ public class Main : MonoBehaviour {
 		RalnoTec.instance.dispatcher.addEventListener("event_transition_closed", _onTransitionClosed);
 		RalnoTec.instance.dispatcher.addEventListener("event_pause", _onPauseEvent);
 		RalnoTec.instance.dispatcher.addEventListener("event_unpause", _onUnpauseEvent);
+		RalnoTec.instance.dispatcher.addEventListener("event_open_screen_on_pause", _onOpenScreenOnPauseEvent);
 	}
 
 	private void _onFlowEvent(WMEvent pEvent) {

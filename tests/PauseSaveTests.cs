@@ -113,6 +113,17 @@ public class PauseSaveTests
 	}
 
 	[Fact]
+	public void routeChangeDuringARoundPausesWithTheMenuUntilResumed()
+	{
+		string[] l = looks(new ProgramRun().runWithoutException(cmds(TO_ROUND, "native onRouteChangeNotification", "wait 1", "look",
+			"wait 10", "look", RESUME, "wait 2", "look")));
+
+		Assert.Contains("\"Paused\"", l[0]);		// headphones out during play: the menu opens
+		Assert.Equal(timer(l[0]), timer(l[1]));
+		Assert.DoesNotContain("\"Paused\"", l[2]);
+	}
+
+	[Fact]
 	public void openedAddressesLeadToTheStoreOrTheTitle()
 	{
 		string output = new ProgramRun().runWithoutException(cmds(TO_HUB, "open exampleapp://iap", "wait 3", "look", "tap 96 504", "wait 3", "look",

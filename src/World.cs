@@ -126,7 +126,7 @@ public class World
             {
                 IList<GameInfo> ngWins = _cardDB.newlyRewardedGames;
                 IList<GameInfo> pNew = _cardDB.getPooledGamesNew();
-                IList<GameInfo> pOld = _cardDB.getPooledGamesOld();
+                IList<GameInfo> pOld = _cardDB.getPooledGamesOld().Where(g => !ngWins.Any(w => w.id == g.id)).ToList();
 
                 int i = 0;
                 for (int j = 0; j < ngWins.Count; j++)
@@ -179,6 +179,7 @@ public class World
                 {
                     _gameOrder[i + ngWins.Count + pNew.Count] = pOld[i];
                 }
+                ngWins.Clear();
             }
         }
 		_setState(WORLD_STATE._STATE_INITIALIZING);

@@ -9,7 +9,9 @@ using Xunit;
 
 // Story mode played from the title screen as a player plays it: the test reads the screen (`look`) and the log and
 // answers, so it plays whichever microgame the interstitial announces. It taps the centres of what `look` lists; a
-// game's world point (x,y) is at screen (480 + 73.7 x, 280 - 73.7 y).
+// game's world point (x,y) is at screen (480 + 73.7 x, 280 - 73.7 y). One test starts from a save prepared in-process with
+// the program's own SaveManager (statics shared with the engine tests, hence the collection).
+[Collection("engine")]
 public class StoryTests
 {
 	// The program run interactively. Each batch of commands ends with an unknown command, "sync N", whose echo marks
@@ -365,6 +367,21 @@ public class StoryTests
 		Assert.True(shows(again.send(tapOn(again, "MenuItems_Leaderboard"), "wait 2", "look"), "TradeGothicFont", "ABC"));
 		again.quit();
 		Assert.DoesNotContain("Exception", again.errors.ToString());
+	}
+
+	[Fact]
+	public void anAwardOpensTheNextRunOnly()
+	{
+		// A chapter-2 save holding chapter 1's award as its gameover leaves it: unlocked, pooled, newly rewarded. The next
+		// run (the lever, rounds left alone) opens with it and does not deal it again; after a restart, the run after
+		// opens with a game not played yet.
+		ProgramRun program = new ProgramRun();
+		program.prepare(StoryState.Story2, s => s.cardDatabase.newlyRewardedGames.Add(s.cardDatabase.unlockGames("LaunchViking")[0]));
+		string[] run = { "wait 2", "tap 813 74", "wait 5", "tap 480 300", "wait 60" };
+		string[] next = ProgramRun.dealt(program.runWithoutException(run)), after = ProgramRun.dealt(program.runWithoutException(run));
+		Assert.Equal("LaunchViking", next[0]);
+		Assert.Single(next, "LaunchViking");
+		Assert.NotEqual("LaunchViking", after[0]);
 	}
 
 	[Fact]

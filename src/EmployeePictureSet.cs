@@ -142,9 +142,9 @@ public class EmployeePictureSet : Element
             pRotZ
         }));
         employeePicture.mainAnimation.animate(picName);
-        // Picture clicks are forwarded to the caller's delegate under "workinBtnClick", in
-        // addition to the picture's own animation.
-        employeePicture.dispatcher.addEventListener("workinBtnClick", pDelegate);
+        // Picture clicks go to the caller's delegate, which starts the picture's own animation
+        // (handleClick) outside story and first-run play.
+        employeePicture.dispatcher.addEventListener("solterexBtnClick", pDelegate);
         if (this._disabled)
         {
             // Disabled after creation, so the picture still gets its face clip and listener.

@@ -260,11 +260,11 @@ public class Game : Element
 
 	/// <summary>
 	/// True when a world point lies on the pause button (ScreenPauseButton: centred at 0.85 VIEW_W,
-	/// 0.75 VIEW_H up; a 1.2-unit square is taken as its touch area).
+	/// -0.75 VIEW_H; a 1.2-unit square is taken as its touch area).
 	/// </summary>
 	protected bool _isContainedByPause(Vector3 pPoint)
 	{
-		return Mathf.Abs(pPoint.x - ConstantsApp.VIEW_W * 0.85f) <= 0.6f && Mathf.Abs(pPoint.y - ConstantsApp.VIEW_H * 0.75f) <= 0.6f;
+		return Mathf.Abs(pPoint.x - ConstantsApp.VIEW_W * 0.85f) <= 0.6f && Mathf.Abs(pPoint.y + ConstantsApp.VIEW_H * 0.75f) <= 0.6f;
 	}
 
 	/// <summary>

@@ -124,6 +124,21 @@ public class MicrogameTests
 	}
 
 	[Fact]
+	public void aSwipeReleasedOnThePauseButtonIsNoShot()
+	{
+		// DunkHunk takes any swipe as its shot (this early, a miss that ends the round), but not one released on the
+		// pause button at the top right: there the round goes on, and the same swipe released at the lower right ends it.
+		Func<int, string> after = y =>
+		{
+			ProgramRun program = new ProgramRun();
+			prepare(program, new[] { "DunkHunk" }, "DontRead");
+			return looks(program.runWithoutException(TO_ROUND.Concat(drag(700, y, 800, y, 887, y)).Concat(new[] { "wait 1.5", "look" }).ToArray()))[0];
+		};
+		Assert.Contains("Frame_Middle", after(489));
+		Assert.DoesNotContain("Frame_Middle", after(71));
+	}
+
+	[Fact]
 	public void draggingTheRingsInWinsAndTheBunFirstLoses()
 	{
 		IEnumerable<string> rings = drag(627, 280, 550, 280, 480, 280).Concat(drag(406, 408, 440, 340, 480, 280)).Concat(drag(406, 152, 440, 220, 480, 280));

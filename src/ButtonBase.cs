@@ -4,7 +4,8 @@ using UnityEngine;
 /// Element that reacts to the pointer: over, out, down and return-up renders, and a click (down and
 /// then up inside) that plays a sound and dispatches "solterexBtnClick" on its own dispatcher, with
 /// the button under "button". The hit area is a custom box around its position when one is set, else
-/// its sprites' bounds. Hidden, inactive or disabled buttons ignore input.
+/// its sprites' bounds; with the button ray cast option on, a collider over it (such as a menu box's
+/// click wall) takes the touch. Hidden, inactive or disabled buttons ignore input.
 /// </summary>
 public class ButtonBase : Element
 {
@@ -222,11 +223,16 @@ public class ButtonBase : Element
 	// The pointer (screen pixels, y down) on the plane of the camera that draws this button.
 	private Vector3 _pointerInWorld( WMPointer pPointer )
 	{
-		WMCamera camera = _isUnderUIContent() ? ViewManager.instance.uiCamera : ViewManager.instance.worldCamera;
-		if ( camera == null ) camera = ViewManager.instance.uiCamera ?? ViewManager.instance.worldCamera;
+		WMCamera camera = _camera();
 		if ( camera == null || pPointer == null ) return new Vector3( float.NaN, float.NaN, 0f );
 		
 		return camera.camera.ScreenToWorldPoint( new Vector3( pPointer.currentPos.x, ConstantsApp.STAGE_HEIGHT - pPointer.currentPos.y, 0f ) );
+	}
+	
+	private WMCamera _camera()
+	{
+		WMCamera camera = _isUnderUIContent() ? ViewManager.instance.uiCamera : ViewManager.instance.worldCamera;
+		return camera ?? ViewManager.instance.uiCamera ?? ViewManager.instance.worldCamera;
 	}
 	
 	private bool _isUnderUIContent()
@@ -240,6 +246,11 @@ public class ButtonBase : Element
 	
 	// pPoint is in world space (y up).
 	private bool _hitTest( Vector3 pPoint )
+	{
+		return _inHitArea( pPoint ) && !( ConstantsDebug.CheckIfOptionDoButtonRaycast() && _isCovered( pPoint ) );
+	}
+	
+	private bool _inHitArea( Vector3 pPoint )
 	{
 		if ( _hasCustomHit )
 		{
@@ -258,6 +269,49 @@ public class ButtonBase : Element
 			if ( _boundsContain( sprite.renderer.bounds, pPoint ) ) return true;
 		}
 		return false;
+	}
+	
+	// Whether the ray from the camera through pPoint (on the camera's plane) meets a collider that is
+	// neither part of the button nor holds it (such as the click wall of a menu box open over it): one of
+	// a screen opened above the button's, or one of the button's own screen nearer the camera than it.
+	private bool _isCovered( Vector3 pPoint )
+	{
+		WMCamera camera = _camera();
+		if ( camera == null ) return false;
+		
+		Ray ray = new Ray( pPoint, camera.camera.transform.rotation * Vector3.forward );
+		float depth = Vector3.Dot( _rootTransform.position - pPoint, ray.direction );
+		int screen = _screenIndex( _rootTransform );
+		foreach ( RaycastHit hit in Physics.RaycastAll( ray, float.PositiveInfinity ) )
+		{
+			Transform t = hit.collider.transform;
+			if ( _holds( t, _rootTransform ) || _holds( _rootTransform, t ) ) continue;
+			
+			int above = _screenIndex( t ) - screen;
+			if ( above > 0 || above == 0 && Vector3.Dot( hit.point - pPoint, ray.direction ) < depth ) return true;
+		}
+		return false;
+	}
+	
+	// Whether pUpper is pTransform or one of its parents.
+	private static bool _holds( Transform pUpper, Transform pTransform )
+	{
+		for ( ; pTransform != null; pTransform = pTransform.parent )
+		{
+			if ( pTransform == pUpper ) return true;
+		}
+		return false;
+	}
+	
+	// The place, among the screens under the UI content (in the order they were opened), of the screen
+	// pTransform is in; -1 outside them (the world, drawn beneath the screens).
+	private static int _screenIndex( Transform pTransform )
+	{
+		for ( ; pTransform.parent != null; pTransform = pTransform.parent )
+		{
+			if ( pTransform.parent.gameObject.tag == _TAG_UI_CONTENT ) return pTransform.GetSiblingIndex();
+		}
+		return -1;
 	}
 	
 	private bool _boundsContain( Bounds pBounds, Vector3 pPoint )

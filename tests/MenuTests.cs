@@ -224,7 +224,7 @@ public class MenuTests
 		program.prepare(StoryState.Story4);
 		File.WriteAllText(Path.Combine(program.saveFolder, "eula_EN.htm"), "<html><head><title>Kept licence</title></head></html>");
 		string output = program.runWithoutException("wait 2\ntap 110 41\nwait 1\ntap 481 326\nwait 1\nlook\ntap 96 504\nwait 1\nlook" +
-			"\ntap 813 74\nwait 3\ntap 209 434\nwait 2\ntap 583 246\nwait 1\nkey escape\nwait 1\nlook");
+			"\nkey escape\nwait 1\ntap 813 74\nwait 3\ntap 209 434\nwait 2\ntap 583 246\nwait 1\nkey escape\nwait 1\nlook");
 		string[] seen = looks(output);
 		string page = Path.Combine(program.saveFolder, "pp_EN.htm");
 		Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "StreamingAssets", "pp_EN.htm")), File.ReadAllText(page));

@@ -28,4 +28,16 @@ public class StartTests
 		Assert.Contains("Save: Loaded Save.", second);
 		Assert.DoesNotContain(NOTICE, second);
 	}
+
+	[Fact]
+	public void playUnderTheOpenNoticeDoesNothingWhileTheNoticesOwnOkClicks()
+	{
+		string[] seen = looks(new ProgramRun().runWithoutException("wait 2", "tap 812 74", "wait 3", "look", "tap 474 111", "wait 1",
+			"tap 812 74", "wait 3", "look"));
+
+		Assert.Contains(NOTICE, seen[0]);	// the notice's click wall took the tap
+		Assert.DoesNotContain("\"Skip\"", seen[0]);
+		Assert.DoesNotContain(NOTICE, seen[1]);
+		Assert.Contains("\"Skip\"", seen[1]);	// the first cutscene
+	}
 }

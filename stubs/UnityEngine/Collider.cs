@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, RaycastHit): not Unity's code; written for this project so it runs without Unity.
+// Stand-in for the Unity engine (UnityEngine.Collider, BoxCollider, RaycastHit, Physics): not Unity's code; written for this project so it runs without Unity.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -91,6 +92,19 @@ namespace UnityEngine
 			Matrix4x4 inv = transform.localToWorldMatrix.inverse;
 			Vector3 e = size * 0.5f;
 			return slab(inv.MultiplyPoint3x4(ray.origin), inv.MultiplyVector(ray.direction), center - e, center + e, out t);
+		}
+	}
+
+	public static class Physics
+	{
+		// Every collider of the scene that the ray enters within maxDistance, in no set order (as Unity).
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			RaycastHit hit;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+				if (c.Raycast(ray, out hit, maxDistance)) hits.Add(hit);
+			return hits.ToArray();
 		}
 	}
 }

@@ -79,6 +79,7 @@ namespace UnityEngine
 
 		public int childCount { get { return _children.Count; } }
 		public Transform GetChild(int index) { return _children[index]; }
+		public int GetSiblingIndex() { return ReferenceEquals(_parent, null) ? 0 : _parent._children.IndexOf(this); }
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 	}
 }

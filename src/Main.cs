@@ -420,6 +420,8 @@ public class Main : MonoBehaviour {
 				_ui.openScreen("screen_options");
 				break;
 			case "flow_close_options":
+				_unpause(new PauseCases[] { PauseCases.Interrupt });
+				RalnoTec.instance.sound.activate(SoundActiveCases.Interrupt, SoundActiveCases.GuidedAccess, SoundActiveCases.Headphones);
 				SoomlaManager.instance.stopIabServiceInBg();
 				_ui.closeScreen("screen_options");
 				RalnoTec.instance.sound.playClip("sbmg_menuwoosh_globalv2", 1f, true, false, false, 1f);

@@ -124,6 +124,15 @@ public class PauseSaveTests
 	}
 
 	[Fact]
+	public void routeChangeInTheHubPausesOnlyUntilTheOptionsClose()
+	{
+		string[] l = looks(new ProgramRun().runWithoutException(cmds(TO_HUB, "native onRouteChangeNotification", "wait 1", "key escape", "wait 2",
+			"tap 495 317", "wait 9", "look", "wait 2", "look")));
+
+		Assert.True(timer(l[0]) > timer(l[1]));		// the lever's run deals rounds that play
+	}
+
+	[Fact]
 	public void openedAddressesLeadToTheStoreOrTheTitle()
 	{
 		string output = new ProgramRun().runWithoutException(cmds(TO_HUB, "open exampleapp://iap", "wait 3", "look", "tap 96 504", "wait 3", "look",

@@ -83,6 +83,7 @@ public class BackgroundLoader {
             part = bg.addElement<Element>(new Element("asset",p.asset,"z",0,"scaleX",p.scaleX,"scaleY",p.scaleY,"rotZ",p.rotation,"colorHexString",p.color));
             if (part == null) {
                 Debug.LogError("[BackgroundLoader] missing background part: "+p.asset);
+                continue;
             }
             // Half the part's size in scene units, taking asset size as units of 100 pixels.
             // Example: scaleX 2, size.x 1.5 gives w = 150.

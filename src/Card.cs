@@ -187,9 +187,8 @@ public class Card : ButtonBase, IFlipable, ISleeveElement, ISlidable
                             }
                         }
                         // The wide fan holds every game. For 4 games the middle index is 2, x runs
-                        // 5, 2.5, 0, -2.5 and y rises 0.5 per step away from the middle. With one
-                        // game the angle divides by zero, and float division makes the rotation
-                        // NaN.
+                        // 5, 2.5, 0, -2.5 and y rises 0.5 per step away from the middle. A single
+                        // game is not tilted.
                         for (int i = 0; i < _playlistInfo.gameClassNames.Length; i++)
                         {
                             Element _gameIcon = null;
@@ -200,7 +199,7 @@ public class Card : ButtonBase, IFlipable, ISleeveElement, ISlidable
                             _gameCard.addElement<Element>(_gameIcon);
                             _gameCard.pos.x = (2.5f * _playlistInfo.gameClassNames.Length / 2) - (2.5f * i);
                             _gameCard.pos.z = .1f * i;
-                            _gameCard.renderable.rotationZ = 30f - (60f * i / (_playlistInfo.gameClassNames.Length - 1));
+                            _gameCard.renderable.rotationZ = _playlistInfo.gameClassNames.Length > 1 ? 30f - (60f * i / (_playlistInfo.gameClassNames.Length - 1)) : 0f;
                             if (i <= _middle0)
                             {
                                 _gameCard.pos.y += .5f * ((_middle0) - i);

@@ -95,10 +95,10 @@ public class CardPackInfo : CardInfo {
 	private string[] _gameClassNames;
 
 	/// <summary>
-	/// Passes pName as title and pFact into the third base parameter, which is pIapPackName; the
-	/// base fact stays at its default.
+	/// Passes pName as title and pFact as the base fact; the IAP pack name stays at its
+	/// default.
 	/// </summary>
-	public CardPackInfo(int pId, string pIapString, string[] pGameClassNames, string pAsset, string pName, string pFact) : base(pAsset, pName, pFact){
+	public CardPackInfo(int pId, string pIapString, string[] pGameClassNames, string pAsset, string pName, string pFact) : base(pAsset, pName, pFact: pFact){
 		_id = pId;
 		_iapString = pIapString;
 		_gameClassNames = pGameClassNames;

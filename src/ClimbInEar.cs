@@ -311,7 +311,7 @@ public class ClimbInEar : Game
 				
 				
 				
-				float diff = animation.pos.x - _lastX;
+				float diff = p.x - _lastX;
 				if ( diff != 0 ) 
                 {
 					// Flips the sprite so that it faces the direction of horizontal movement.

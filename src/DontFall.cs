@@ -24,6 +24,7 @@ public class DontFall : Game
         Fell
     }
     private bool didWin = true;
+    private bool _didGrowl;
 
     private Element _bg;
     private AnimatedElement _krabs;
@@ -226,8 +227,9 @@ public class DontFall : Game
                         endAnimComplete = true;
                     }
 
-                    else if(_timeToEnd >= 2f && (didWin == false))
+                    else if(_timeToEnd >= 2f && (didWin == false) && !_didGrowl)
                     {
+                        _didGrowl = true;
                         RalnoTec.instance.sound.playClip("PA_088_grrr_EN", 1f, true, false, false);
                     }
                 }

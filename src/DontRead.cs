@@ -37,7 +37,7 @@ public class DontRead : Game
 		// A win keeps less score the more time is left: the penalty is seconds_left / 8 of the
 		// score. For example, a score of 100 with 2 s left gives 100 − 25 = 75. A loss scores 0.
 		this.score = ((!won) ? 0 : (this.score - (int)((float)this.score * RalnoTec.instance.getFloat("float_seconds_left") / 8f)));
-		this._play("Win");
+		this._play(won ? "Win" : "Lose");
 		RalnoTec.instance.sound.playClip("spongebob_wumboware_glassbreaking", 1f, true, false, false, 1f);
 		return won;
 	}

@@ -143,7 +143,7 @@ public class DriveBoat : Game {
 						RalnoTec.instance.sound.playClip("spongebob_wumboware_tiressquealing", 1f, true, false, false, 1f);
 						playSFX = !playSFX;
 					}
-					if(_sbWoah && _woahTimer > 0) {
+					if(_sbWoah) {
 						_woahTimer -= dt;
 
 						if(_woahTimer <= 0 && ! RalnoTec.instance.sound.isPlaying(_sbWoahClip)) {

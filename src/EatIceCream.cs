@@ -150,7 +150,7 @@ public class EatIceCream : Game {
 			RalnoTec.instance.sound.playClip("PA_084_laugh_EN", 1f, true, false, false, 1f);
 		}
 		
-		RalnoTec.instance.sound.playClip(lose ? "chrowdboosv1" : "crowd_cheerv1", 0.2f, true, false, false, 1f);
+		RalnoTec.instance.sound.playClip(lose ? "crowd_cheerv1" : "chrowdboosv1", 0.2f, true, false, false, 1f);
 		
 		base._onTransition(pParams);
 	}

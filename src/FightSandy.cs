@@ -295,7 +295,7 @@ public class FightSandy : Game {
         }
         // Block window in seconds after the arm finishes swinging: 1.0 at difficulty 0, 0.7 at
         // 0.5, 0.4 at 1.
-        _checkHitTimer = 1f - 0.3f * _difficulty;
+        _checkHitTimer = 1f - 0.6f * _difficulty;
     }
 
     private void _restoreTap(params object[] pParams)

@@ -119,12 +119,12 @@ public class FixEyeballs : Game
 				else
 					_swipeTime = 0.1f;
 
-				// The win needs both eyes flipped to veins and both velocities below 0.01. The
+				// The win needs both eyes flipped to veins and both speeds below 0.01. The
 				// condition must then hold for the whole _timeToWin delay, and any un-flip resets
 				// the delay.
 				if(_eyeball1.areVeinsShowing() && _eyeball2.areVeinsShowing())
 				{
-					if(_eyeball1.getIrisVelocity() < 0.01f && _eyeball2.getIrisVelocity() < 0.01f && !_winReady)
+					if(Mathf.Abs(_eyeball1.getIrisVelocity()) < 0.01f && Mathf.Abs(_eyeball2.getIrisVelocity()) < 0.01f && !_winReady)
 					{
 						_winReady = true;
 					}	

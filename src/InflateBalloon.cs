@@ -379,9 +379,9 @@ public class InflateBalloon : Game
 
     private void stopFlapping(params object[] pParams)
     {
-        // Once finished, the end sequence controls the animation, so the idle or win clip is not
-        // restored.
-        if (_stateGame == StateGame.Finished)
+        // Once finished, the end sequence controls the animation, so only the win laugh restores
+        // its clip; a laugh stopped by dispose completes after the character is gone.
+        if (_sb == null || (_stateGame == StateGame.Finished && !_sbSound.Contains("SB_hahahahahaha")))
             return;
 
         if (_sbSound.Contains("SB_063_"))

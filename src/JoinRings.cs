@@ -111,7 +111,9 @@ public class JoinRings : Game
 				// A placed marker stays on the centre but is not removed from _marks, so a later
 				// press can grab it again.
 				_marks[_grabbed].pos.toPoint(_bun.pos);
-				_bubbles--;
+				if (_origX != _bun.pos.x || _origY != _bun.pos.y) {
+					_bubbles--;
+				}
 				if (_bubbles<=0) {
 					RalnoTec.instance.setBool("bool_game_win", true);
 					Finish();

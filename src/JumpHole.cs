@@ -574,13 +574,8 @@ public class JumpHole : Game
                 this._tweener.tween(this._shadow.pos, 0.8f / (this._difficulty + 1f), WMTweener.tweenDict(new object[]
 					{
 						"x",
-						this._shadow.pos.x + Mathf.Sign(this.jumpDir) * Mathf.Clamp(this._difficulty * 4f, 1f, 3f),
-						1f,
-						true,
-						string.Empty,
-						0f,
-						"x"
-					}), true, string.Empty, 0f, "def");
+						this._shadow.pos.x + Mathf.Sign(this.jumpDir) * Mathf.Clamp(this._difficulty * 4f, 1f, 3f)
+					}), true, string.Empty, 0f, "x");
                 // Late jumps travel Sign(jumpDir) * clamp(difficulty * 4, 1, 3) units; difficulty
                 // 0.5 gives 2.
                 this._tweener.tween(this.animation.pos, 0.8f / (this._difficulty + 1f), WMTweener.tweenDict(new object[]

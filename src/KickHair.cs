@@ -105,8 +105,8 @@ public class KickHair : Game
 		switch (_clip)
 		{
 		case "Play":
-			// The counter is incremented before the switch, so case 0 only matches if it started
-			// below zero; it is not reset here between rounds.
+			// The counter starts at -1 and is incremented before the switch; it is set back to -1
+			// when a round ends.
 			_animationEventCounter++;
 			
 			switch (_animationEventCounter)
@@ -125,6 +125,7 @@ public class KickHair : Game
 				{
 					// Freezing the animation ends the round and lets the next swipe through.
 					animation.speed = 0;
+					_animationEventCounter = -1;
 				}
 				break;
 			}

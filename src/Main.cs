@@ -78,6 +78,7 @@ public class Main : MonoBehaviour {
 		ConstantsApp.setViewCamera(uiCamera);
 		// This runs after the view camera is set, because it may change orthographic sizes and
 		// recompute the stage scale.
+		bool viewportMatched = Screen.width == ConstantsApp.STAGE_WIDTH && Screen.height == ConstantsApp.STAGE_HEIGHT;
 		_checkViewportSize();
 
 		ViewManager.instance.uiCamera = new WMCamera(uiCamera);
@@ -94,7 +95,9 @@ public class Main : MonoBehaviour {
 		RalnoTec.instance.sound.setGameObject(this.gameObject);
 
 		// Adding listeners
-		_calcViewportSize();
+		if (viewportMatched) {
+			_calcViewportSize();
+		}
 		// Listeners must be registered before screens open, because the screens dispatch flow
 		// events.
 		_addEventListeners();

@@ -28,6 +28,8 @@ public class Menu : AnimatedButton
 
     private Element _mainElement;
 
+    private bool _completeListenerAdded;
+
     /// <summary>
     /// Rest scale of the child sprite: 1.2 for Hybrid and 1 for Chum Bucket. The tap zoom is a
     /// multiple of this value.
@@ -145,9 +147,13 @@ public class Menu : AnimatedButton
             {
                 base.mainAnimation.animate("Menu_Ropes", 0, 0f);
                 base.mainAnimation.speed = 0f;
-                // Adds the listener on every return to Idle, not once in the constructor. Each
-                // idle re-entry therefore registers another delegate.
-                base.mainAnimation.addCompleteDelegate(new AnimatedElement.AnimationListenerDelegate(this._onAnimationEvent));
+                // Adds the listener only on the first entry to Idle, so later returns to Idle do
+                // not register another delegate.
+                if (!this._completeListenerAdded)
+                {
+                    this._completeListenerAdded = true;
+                    base.mainAnimation.addCompleteDelegate(new AnimatedElement.AnimationListenerDelegate(this._onAnimationEvent));
+                }
                 break;
             }
             case Menu.SettingMenu.Hybrid:

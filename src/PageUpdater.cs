@@ -70,6 +70,8 @@ public class PageUpdater : MonoBehaviour
 		if(System.IO.File.Exists(LocalPath) == false)
 		{
 			string dataPath = Application.streamingAssetsPath + "/" + pageName;
+			if(!dataPath.Contains("://"))
+				dataPath = "file://" + dataPath;
 			StartCoroutine("GetFile", dataPath);
 		}
 		else

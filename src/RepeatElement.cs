@@ -131,19 +131,19 @@ public class RepeatElement : Element
         _bg4.pos.z += tZ * dt;
         _bg5.pos.z += tZ * dt;
         
-        // A tile past one width from the centre jumps three widths back; with width 10, x = 10.5
-        // becomes -19.5. Offsets keep the spacing so the gaps stay covered.
-        if ( _bg1.pos.x > _width ) { _bg1.pos.x -= 3 * _width; }  else if ( _bg1.pos.x < -_width ) { _bg1.pos.x += 3 * _width; }
-        if ( _bg2.pos.x > _width ) { _bg2.pos.x -= 3 * _width; }  else if ( _bg2.pos.x < -_width ) { _bg2.pos.x += 3 * _width; }
-        if ( _bg3.pos.x > _width ) { _bg3.pos.x -= 3 * _width; }  else if ( _bg3.pos.x < -_width ) { _bg3.pos.x += 3 * _width; }
-        if ( _bg4.pos.x > _width ) { _bg4.pos.x -= 3 * _width; }  else if ( _bg4.pos.x < -_width ) { _bg4.pos.x += 3 * _width; }
-        if ( _bg5.pos.x > _width ) { _bg5.pos.x -= 3 * _width; }  else if ( _bg5.pos.x < -_width ) { _bg5.pos.x += 3 * _width; }
+        // A tile past one and a half widths from the centre jumps three widths back; with width 10,
+        // x = 15.5 becomes -14.5. Offsets keep the spacing so the gaps stay covered.
+        if ( _bg1.pos.x > 1.5f * _width ) { _bg1.pos.x -= 3 * _width; }  else if ( _bg1.pos.x < -1.5f * _width ) { _bg1.pos.x += 3 * _width; }
+        if ( _bg2.pos.x > 1.5f * _width ) { _bg2.pos.x -= 3 * _width; }  else if ( _bg2.pos.x < -1.5f * _width ) { _bg2.pos.x += 3 * _width; }
+        if ( _bg3.pos.x > 1.5f * _width ) { _bg3.pos.x -= 3 * _width; }  else if ( _bg3.pos.x < -1.5f * _width ) { _bg3.pos.x += 3 * _width; }
+        if ( _bg4.pos.x > 1.5f * _width ) { _bg4.pos.x -= 3 * _width; }  else if ( _bg4.pos.x < -1.5f * _width ) { _bg4.pos.x += 3 * _width; }
+        if ( _bg5.pos.x > 1.5f * _width ) { _bg5.pos.x -= 3 * _width; }  else if ( _bg5.pos.x < -1.5f * _width ) { _bg5.pos.x += 3 * _width; }
 
-        if ( _bg1.pos.y > _height ) { _bg1.pos.y -= 3 * _height; } else if ( _bg1.pos.y < -_height ) { _bg1.pos.y += 3 * _height; }
-        if ( _bg2.pos.y > _height ) { _bg2.pos.y -= 3 * _height; } else if ( _bg2.pos.y < -_height ) { _bg2.pos.y += 3 * _height; }
-        if ( _bg3.pos.y > _height ) { _bg3.pos.y -= 3 * _height; } else if ( _bg3.pos.y < -_height ) { _bg3.pos.y += 3 * _height; }
-        if ( _bg4.pos.y > _height ) { _bg4.pos.y -= 3 * _height; } else if ( _bg4.pos.y < -_height ) { _bg4.pos.y += 3 * _height; }
-        if ( _bg5.pos.y > _height ) { _bg5.pos.y -= 3 * _height; } else if ( _bg5.pos.y < -_height ) { _bg5.pos.y += 3 * _height; }
+        if ( _bg1.pos.y > 1.5f * _height ) { _bg1.pos.y -= 3 * _height; } else if ( _bg1.pos.y < -1.5f * _height ) { _bg1.pos.y += 3 * _height; }
+        if ( _bg2.pos.y > 1.5f * _height ) { _bg2.pos.y -= 3 * _height; } else if ( _bg2.pos.y < -1.5f * _height ) { _bg2.pos.y += 3 * _height; }
+        if ( _bg3.pos.y > 1.5f * _height ) { _bg3.pos.y -= 3 * _height; } else if ( _bg3.pos.y < -1.5f * _height ) { _bg3.pos.y += 3 * _height; }
+        if ( _bg4.pos.y > 1.5f * _height ) { _bg4.pos.y -= 3 * _height; } else if ( _bg4.pos.y < -1.5f * _height ) { _bg4.pos.y += 3 * _height; }
+        if ( _bg5.pos.y > 1.5f * _height ) { _bg5.pos.y -= 3 * _height; } else if ( _bg5.pos.y < -1.5f * _height ) { _bg5.pos.y += 3 * _height; }
 
         // The base update then renders each tile with its new position.
         base.update(dt);

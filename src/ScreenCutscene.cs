@@ -42,6 +42,7 @@ public class ScreenCutscene : ScreenScene {
 	private bool _playSounds 	= true;
 	private bool _playSqueak 	= false;
 	private bool _wasPrimed 	= false;
+	private bool _musicMutedForStory = false;
 	
 	private WMRect _switchRect;
 
@@ -317,6 +318,10 @@ public class ScreenCutscene : ScreenScene {
 				// Any later _playClip call, including squeaks and voice callbacks, becomes a
 				// no-op. Voice-over completions therefore stop chaining once skip has run.
 				this._playSounds = false;
+				if (this._musicMutedForStory) {
+					RalnoTec.instance.sound.setMuteMusic(false);
+					this._musicMutedForStory = false;
+				}
 				
 				RalnoTec.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects("flow_event", "id", "flow_close_cutscene"));
 				
@@ -1978,8 +1983,11 @@ public class ScreenCutscene : ScreenScene {
 			// Patrick and SpongeBob speak together. Only Patrick's completion advances the story.
 			this.PlayStoryAnim(this._spongeBob, "The Other Side Effect!", "SB_022_EN");
 			
-			// Music is muted for this exchange and restored in _story5_dialogue8.
-			RalnoTec.instance.sound.setMuteMusic(true);
+			// Music is muted for this exchange and restored in _story5_dialogue8 or on skip.
+			if (this._playSounds) {
+				RalnoTec.instance.sound.setMuteMusic(true);
+				this._musicMutedForStory = true;
+			}
 		}
     }
 	
@@ -2011,6 +2019,7 @@ public class ScreenCutscene : ScreenScene {
 			this.PlayStoryAnim(this._mrKrab, "Arr..Just dont do it again_sync", "KR_008_EN", this._story5_cameraMove9A);
 			
 			RalnoTec.instance.sound.setMuteMusic(false);
+			this._musicMutedForStory = false;
 		}
 	}
 	
@@ -2498,7 +2507,7 @@ public class ScreenCutscene : ScreenScene {
 			case SCREEN_STATE.OPEN:
 				switch (pInput) {
 					case INPUT_TYPE.INPUT_MOUSE:
-						if (this._switchButton != null) {
+						if (this._switchButton != null && !this._switchButton.doDelete && this._kSwitch != null) {
 							// A swipe counts only if it starts inside _switchRect. The right-swipe
 							// release then activates the switch. A release that is not a right
 							// swipe keeps the primed flag set.

@@ -30,8 +30,10 @@ public class SprayGooGas : Game {
 	}
 	
 	public override void dispose() {
-		RalnoTec.instance.sound.stopClip("KR_031_EN");
-		RalnoTec.instance.sound.stopClip("SB_125_EN");
+		RalnoTec.instance.sound.stopClip("KR_033_EN");
+		RalnoTec.instance.sound.stopClip("SB_127_EN");
+		RalnoTec.instance.sound.stopClip("KR_032_EN");
+		RalnoTec.instance.sound.stopClip("SB_126_EN");
 
 		_bg = null;
 		_sb = null;
@@ -313,6 +315,8 @@ public class SprayGooGas : Game {
 	}
 	
 	private void onKrabVOComplete(params object[] pParams) {						
+		// A voice stopped by dispose still completes, after the characters are gone.
+		if (_krabs == null) return;
 		// A voice ending during play, or after a loss, puts the character back into the scrubbed
 		// growth state; after a win the character is left in its win animation.
 		if (!isFinished() || 
@@ -324,6 +328,7 @@ public class SprayGooGas : Game {
 	}
 
 	private void onSBVOComplete(params object[] pParams) {						
+		if (_sb == null) return;
 		if (!isFinished() || 
 			(isFinished() && !won)) {
 			_sbTalk = TalkingState.No;

@@ -356,11 +356,15 @@ public class StoryData
                 SaveManager.instance.saveData.cardDatabase.unlockAllStarCards(new string[]{"allstar.wumbozi", "allstar.krabs", "allstar.sandy", "allstar.squidward", "allstar.plankton"});
                 break;
         }
-        // UnlockEverything leaves the current state at Story5 and keeps the existing target, so
-        // isStoryReady can still report a pending change afterwards.
+        // UnlockEverything leaves the current state at Story5 and sets the target to match it, so
+        // no change is pending afterwards.
         if(pState != StoryState.UnlockEverything)
         {
             this._targetStoryState = pState;
+        }
+        else
+        {
+            this._targetStoryState = this._storyState;
         }
     }
 }

@@ -295,11 +295,11 @@ public class VDayHearts : Game
                                         break;
                                 }
                                 _grabbed = i;
-                                // Regrabbing restarts this count at the full line length even if
-                                // some spots are already active. The release then needs only the
-                                // remaining unhit spots plus the earlier ones are not recounted,
-                                // so a line may not re-release unless all remain unhit.
-                                _points = _lineSpots[_grabbed].Length;
+                                // Regrabbing sets this count to the spots on the line not yet
+                                // hit, so the release needs only the remaining unhit spots.
+                                _points = 0;
+                                foreach (bool hit in _spotsActive[_grabbed])
+                                    if (!hit) _points++;
                                 break;
                             }
                         }

@@ -290,7 +290,7 @@ public class WMPointer
         _current.to(pX, pY, 0f);
         _delta.toPoint(_current);
         _delta.subtractPoint(_last);
-        _deltaLine.to(_origin, _current);
+        _deltaLine.endToPoint(_current);
         // Keeps the motion line's start fixed from begin and only extends its end.
         _motionDelta.to(_motionDelta.p1, _current);
     }

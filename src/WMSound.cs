@@ -354,7 +354,10 @@ public class WMSound
     {
         foreach (string itClips in pClips)
         {
-            _cacheClip(itClips);
+            if (!_loadedClips.ContainsKey(itClips.Replace("_EN", "_" + LanguageManager.instance.getLanguage())))
+            {
+                _cacheClip(itClips);
+            }
         }
     }
 

@@ -81,7 +81,7 @@ public class WMTriangle {
 		}
 		// Check if P in edge region of BC, if so return projection of P onto BC
 		float va = d3*d6 - d5*d4;
-		if (va <= 0 && (d4 - d3) >= 0 && (d5 - d6) <= 0) {
+		if (va <= 0 && (d4 - d3) >= 0 && (d5 - d6) >= 0) {
 			float vba = (d4 - d3) / ((d4 - d3) + (d5 - d6));
 			return this._p2.addPointCopy(this._p3.subtractPointCopy(this._p2).multiply(vba)); //returns P2 and P3 projection.
 		}

@@ -83,9 +83,8 @@ using UnityEngine;
 			}
 			
 			pTweener.tween(pTarget.renderable, 0.15f, WMTweener.tweenDict("scaleX", 1.1f * _flipX, "scaleY", 1.1f * _flipY, "rotationZ", pRockAngle), true, "easeOut", pDelay, "def");
-			// The settle step targets "rotation", not "rotationZ", so it does not return rotationZ
-			// to 0 the way easeRockBounceOut does.
-			return pTweener.tween(pTarget.renderable, 0.15f, WMTweener.tweenDict("scaleX", 1 * _flipX, "scaleY", 1 * _flipY, "rotation", 0), false, "easeIn", 0, "def");
+			// The settle step returns rotationZ to 0, as easeRockBounceOut does.
+			return pTweener.tween(pTarget.renderable, 0.15f, WMTweener.tweenDict("scaleX", 1 * _flipX, "scaleY", 1 * _flipY, "rotationZ", 0), false, "easeIn", 0, "def");
 		}
 		
 		
@@ -153,12 +152,12 @@ using UnityEngine;
 		{
 			pTarget.renderable.visible = true;
 			// Works out the offset from destination to start; the overshoot goes in the opposite
-			// direction, so it is added to the destination.
+			// direction, so it is subtracted from the destination.
 			_workPoint.to(pTarget.pos.x, pTarget.pos.y, 0);
 			_workPoint.subtract(pDestX, pDestY, 0);
 			_workPoint.normalizeTo(_workPoint.length * 0.15f);
 			pTweener.tween(pTarget.pos, 0.3f, WMTweener.tweenDict("x", pDestX, "y", pDestY), true, "easeIn", pDelay, "def");
-			pTweener.tween(pTarget.pos, 0.15f, WMTweener.tweenDict("x", (pDestX + _workPoint.x), "y", (pDestY + _workPoint.y)), false, "easeOut", 0f, "def");
+			pTweener.tween(pTarget.pos, 0.15f, WMTweener.tweenDict("x", (pDestX - _workPoint.x), "y", (pDestY - _workPoint.y)), false, "easeOut", 0f, "def");
 			return pTweener.tween(pTarget.pos, 0.15f, WMTweener.tweenDict("x", pDestX, "y", pDestY), false, "easeIn", 0f, "def");
 		}
 		

@@ -27,8 +27,8 @@ public class WakeNeptune : Game
         switch (_stateGame)
         {
             case StateGame.Play:
-                // Input.acceleration is in g, so this needs a reading above 6 g on the x axis.
-                if(Input.acceleration.x > 6f)
+                // Input.acceleration is in g, so this needs a reading above 0.6 g on the x axis.
+                if(Input.acceleration.x > 0.6f)
                 {
                     RalnoTec.instance.setBool("bool_game_win", true);
                     Finish();

@@ -94,9 +94,11 @@ public class Window : AnimatedButton {
 						break;
 					case SettingWindow.KrustyKrabSquidward:
 						// With a 0..1 range the clip plays on about half the taps; on the other
-						// half no clip starts and the window stays in Action.
+						// half no clip starts and the window goes back to Idle.
 						if(WMUtils.getRandom(0, 1) == 0) {
 							mainAnimation.animate("Kitchen Window Squidward");
+						} else {
+							_state = StateWindow.Idle;
 						}
 						break;
 				}

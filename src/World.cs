@@ -535,6 +535,7 @@ public class World
             if (SaveManager.instance.saveData.gameData.isGameStateWumbozi() && SaveManager.instance.saveData.storyData.checkForForcedStoryPhase()) {
                 SaveManager.instance.saveData.storyData.forceWumboziAward = true;
                 _leaveWorld("screen_gameover");
+                return;
             }
 
             _setState(WORLD_STATE._STATE_INTERSTITIAL);

@@ -331,6 +331,7 @@ public class WumboziMachine : AnimatedElement, IPrimaryButton {
 					_checkScore();
 				} else if (_stateTally == StateTally.Looping && pPhase == INPUT_PHASE.UP) {
 					_fillLightMeter(_goalScore - _tallyScore);
+					_tallyScore = _goalScore;
 					_startBonusNotifications();
 				}
 				break;
@@ -1082,6 +1083,7 @@ public class WumboziMachine : AnimatedElement, IPrimaryButton {
 			_wumboSymbol.pos.x += 100f;
 		}
 		_nextLight = 0;
+		SaveManager.instance.saveData.gameData.session.meterNextLight = _nextLight;
 		if (!_wumboLight.IsOn()) {
 			_wumboLight.TurnOn();
 		}

@@ -144,6 +144,8 @@ public class MicrogameTests
 		IEnumerable<string> rings = drag(627, 280, 550, 280, 480, 280).Concat(drag(406, 408, 440, 340, 480, 280)).Concat(drag(406, 152, 440, 220, 480, 280));
 		// The burger is built from the bun up in every order the game picks, so the top bun first is always wrong.
 		decides("JoinRings", rings, "PutFixinsOn", drag(480, 392, 480, 300, 480, 200, 480, 140));
+		// A ring already on the bun, picked up and dropped there again, is not counted again.
+		Assert.False(won("JoinRings", drag(627, 280, 550, 280, 480, 280).Concat(new[] { "tap 480 280", "tap 480 280" })), "won with one ring in");
 	}
 
 	[Fact]
@@ -163,6 +165,14 @@ public class MicrogameTests
 	}
 
 	[Fact]
+	public void aLineTracedInTwoGrabsStillReleasesItsBalloon()
+	{
+		// The first round's balloon (at 731,398) is let go halfway along its line, grabbed again and traced to the end.
+		int[] line = { 731, 398, 728, 364, 678, 346, 631, 327, 589, 312, 543, 298, 503, 281, 457, 265, 414, 250, 369, 234, 330, 222, 296, 207, 259, 192, 207, 176 };
+		Assert.True(won("VDayHearts", drag(line.Take(14).ToArray()).Concat(drag(line))));
+	}
+
+	[Fact]
 	public void holdingAndReleasingWinsAndQuickTapsDoNot()
 	{
 		decides("BlowBubble", repeat(3, "down 480 280", "wait 1", "up 480 280", "wait 1.5"), "BlowBubble", repeat(20, "tap 480 280", "wait 0.3"));
@@ -179,6 +189,7 @@ public class MicrogameTests
 	public void tiltingTowardTheTargetWinsAndTiltingOverLoses()
 	{
 		decides("FindPatrick", new[] { "tilt -1 0 0", "wait 4", "tilt 0 0 -1" }, "DontFall", new[] { "tilt 1 0 0", "wait 8", "tilt 0 0 -1" });
+		Assert.True(won("WakeNeptune", new[] { "tilt 1 0 -1", "wait 1", "tilt 0 0 -1" }), "a strong sideways tilt did not wake the sleeper");
 	}
 
 	[Fact]

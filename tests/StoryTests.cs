@@ -420,4 +420,28 @@ public class StoryTests
 		p.quit();
 		Assert.DoesNotContain("Exception", p.errors.ToString());
 	}
+
+	[Fact]
+	public void theLastChaptersSwitchTakesEarlySwipesAndASkipLeavesTheMusicOn()
+	{
+		// A save that has just reached chapter 5, whose cutscene plays on Play. Right swipes on the switch's spot from
+		// before the switch is in place on do not throw; a Skip during the exchange that mutes the music turns it back on.
+		string[] swipe = { "down 480 361", "move 560 361", "up 640 361" };
+		Func<IEnumerable<string>, ProgramRun> cutscene = pInput =>
+		{
+			ProgramRun program = new ProgramRun();
+			program.inSaveFolder(() =>
+			{
+				SaveData save = SaveManager.instance.reset();
+				save.storyData._forceToStory(StoryState.Story5);
+				save.gameData.logOpen();
+				return SaveManager.instance.save();
+			});
+			program.runWithoutException(new[] { "wait 2", "tap 813 74", "wait 14" }.Concat(pInput).Concat(new[] { "quit" }).ToArray());
+			return program;
+		};
+		cutscene(Enumerable.Range(0, 30).SelectMany(i => swipe.Concat(new[] { "wait 0.2" })));
+		ProgramRun skipped = cutscene(Enumerable.Repeat("wait 0.1", 100).Concat(swipe).Concat(new[] { "wait 8", "tap 879 497", "wait 4" }));
+		Assert.False(skipped.load().gameData.isMusicMuted, "the music stays muted");
+	}
 }

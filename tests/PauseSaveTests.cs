@@ -127,7 +127,7 @@ public class PauseSaveTests
 	public void routeChangeInTheHubPausesOnlyUntilTheOptionsClose()
 	{
 		string[] l = looks(new ProgramRun().runWithoutException(cmds(TO_HUB, "native onRouteChangeNotification", "wait 1", "key escape", "wait 2",
-			"tap 495 317", "wait 9", "look", "wait 2", "look")));
+			"tap 495 317", "wait 7.3", "look", "wait 1", "look")));
 
 		Assert.True(timer(l[0]) > timer(l[1]));		// the lever's run deals rounds that play
 	}

@@ -145,7 +145,7 @@ public class FlipKrabbies : Game
 		this.animation.sortingLayerName = "Midground 2";
 		// The starting x centres the row. At 3 patties it is -2, giving x = -2, 0, 2 at spacing 2.
 		// The harder layout starts at -4.2 with spacing 1.4, so 7 patties span -4.2 to 4.2.
-		float num = (this._difficulty > 0.5f) ? -4.2f : (-(float)this._swipesToWin + 1f);
+		float startX = (this._difficulty > 0.5f) ? -4.2f : (-this._swipesToWin + 1f);
 		for (int i = 0; i < this._swipesToWin; i++)
 		{
 			if (this._difficulty <= 0.5f)
@@ -159,7 +159,7 @@ public class FlipKrabbies : Game
 					"y",
 					2.33f,
 					"x",
-					num + (float)(2 * i)
+					startX + 2 * i
 				}));
 				this._patties[i].meat.sortingLayerName = "Midground 1";
 			}
@@ -167,7 +167,7 @@ public class FlipKrabbies : Game
 			{
 				// At higher difficulty, patties alternate 0.4 below and above the base row so the
 				// closer spacing still leaves room between hit areas.
-				float num2 = (i % 2 == 0) ? -0.4f : 0.4f;
+				float offsetY = (i % 2 == 0) ? -0.4f : 0.4f;
 				this._patties[i].meat = this.addElement(new Element(new object[]
 				{
 					"asset",
@@ -175,9 +175,9 @@ public class FlipKrabbies : Game
 					"scale",
 					0.4f,
 					"y",
-					2.33f + num2,
+					2.33f + offsetY,
 					"x",
-					num + 1.4f * (float)i
+					startX + 1.4f * i
 				}));
 				this._patties[i].meat.sortingLayerName = "Midground 1";
 			}
@@ -396,7 +396,7 @@ public class FlipKrabbies : Game
 					this._patties[j].meat.doDelete = true;
 					// Uses the same layout formula as onInit, so the burnt patties land exactly
 					// where the originals were.
-					float num = (this._difficulty > 0.5f) ? -4.2f : (-(float)this._swipesToWin + 1f);
+					float startX = (this._difficulty > 0.5f) ? -4.2f : (-this._swipesToWin + 1f);
 					AnimatedElement animatedElement;
 					if (this._difficulty <= 0.5f)
 					{
@@ -409,7 +409,7 @@ public class FlipKrabbies : Game
 							"y",
 							2.33f,
 							"x",
-							num + (float)(2 * j)
+							startX + 2 * j
 						}));
 						this._patties[j].meat.sortingLayerName = "Midground 2";
 						animatedElement = this.addElement(new AnimatedElement(new object[]
@@ -426,7 +426,7 @@ public class FlipKrabbies : Game
 					}
 					else
 					{
-						float num2 = (j % 2 == 0) ? -0.4f : 0.4f;
+						float offsetY = (j % 2 == 0) ? -0.4f : 0.4f;
 						this._patties[j].meat = this.addElement(new Element(new object[]
 						{
 							"asset",
@@ -434,9 +434,9 @@ public class FlipKrabbies : Game
 							"scale",
 							0.4f,
 							"y",
-							2.33f + num2,
+							2.33f + offsetY,
 							"x",
-							num + 1.4f * (float)j
+							startX + 1.4f * j
 						}));
 						this._patties[j].meat.sortingLayerName = "Midground 2";
 						animatedElement = this.addElement(new AnimatedElement(new object[]
@@ -446,7 +446,7 @@ public class FlipKrabbies : Game
 							"x",
 							this._patties[j].meat.pos.x,
 							"y",
-							2f + num2,
+							2f + offsetY,
 							"scaleX",
 							0.7f
 						}));
@@ -508,16 +508,16 @@ public class FlipKrabbies : Game
 			this._swipeCount--;
 			// Both the character and its arm animation slide to 0.7 left of the patty so the arm
 			// lines up with it.
-			float num = this._patties[this._meatIndex].meat.pos.x - 0.7f;
+			float targetX = this._patties[this._meatIndex].meat.pos.x - 0.7f;
 			this._tweener.tween(this._sb.pos, 0.1f, WMTweener.tweenDict(new object[]
 			{
 				"x",
-				num
+				targetX
 			}), true, string.Empty, 0f, "def");
 			this._tweener.tween(this.animation.pos, 0.1f, WMTweener.tweenDict(new object[]
 			{
 				"x",
-				num
+				targetX
 			}), true, string.Empty, 0f, "def");
 			// Resets the event counter so the flip clip's events count from 0.
 			this._eventCounter = -1;
@@ -622,14 +622,14 @@ public class FlipKrabbies : Game
 						float y = this._patties[this._meatIndex].meat.pos.y;
 						// Flipped art exists only for some stages, so Dark maps to Cooked and
 						// OnFire to Burnt, for example "CookedFlipped".
-						string text = this._patties[this._meatIndex].pStatus.ToString();
-						if (text.Equals("Dark"))
+						string stage = this._patties[this._meatIndex].pStatus.ToString();
+						if (stage.Equals("Dark"))
 						{
-							text = "Cooked";
+							stage = "Cooked";
 						}
-						else if (text.Equals("OnFire"))
+						else if (stage.Equals("OnFire"))
 						{
-							text = "Burnt";
+							stage = "Burnt";
 						}
 						this._patties[this._meatIndex].meat.doDelete = true;
 						this._patties[this._meatIndex].meat = this.addElement(new AnimatedElement(new object[]
@@ -640,7 +640,7 @@ public class FlipKrabbies : Game
 							x,
 							"y",
 							y
-						})).animate(text + "Flipped");
+						})).animate(stage + "Flipped");
 						(this._patties[this._meatIndex].meat as AnimatedElement).sortingLayerName = "Midground 1";
 					}
 					if (this._swipeCount <= 0)
@@ -687,7 +687,7 @@ public class FlipKrabbies : Game
 
 	private void _onFoamComplete(params object[] pParams)
 	{
-		Element element = this.addElement(new Element(new object[]
+		Element foam = this.addElement(new Element(new object[]
 		{
 			"asset",
 			"FOAM",
@@ -698,9 +698,9 @@ public class FlipKrabbies : Game
 		}));
 		// The overlay starts transparent and fades in over 0.1 s once the second foam burst has
 		// finished growing.
-		element.sortingLayerName = "Mechanic";
-		element.renderable.alpha = 0f;
-		this._tweener.tween(element.renderable, 0.1f, WMTweener.tweenDict(new object[]
+		foam.sortingLayerName = "Mechanic";
+		foam.renderable.alpha = 0f;
+		this._tweener.tween(foam.renderable, 0.1f, WMTweener.tweenDict(new object[]
 		{
 			"alpha",
 			1f

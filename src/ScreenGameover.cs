@@ -266,7 +266,7 @@ public class ScreenGameover : ScreenBase
 	private void _saveHighScore()
 	{
 		List<HighScore> list = SaveManager.instance.saveData.gameData.highScores;
-		int num = 0;
+		int index = 0;
 		string finalInput = WMMobileKeyboardInput.instance.getFinalInput();
 		// Underscores are stripped because the on-screen text pads short input with them.
 		string name = finalInput.Replace("_", string.Empty);
@@ -276,15 +276,15 @@ public class ScreenGameover : ScreenBase
 			{
 				if (_score > item.score)
 				{
-					list.Insert(num, new HighScore(name, _score, _streak, DateTime.Now));
+					list.Insert(index, new HighScore(name, _score, _streak, DateTime.Now));
 					break;
 				}
-				num++;
+				index++;
 			}
-			int num2 = list.Count - 3;
-			if (num2 > 0)
+			int extra = list.Count - 3;
+			if (extra > 0)
 			{
-				list.RemoveRange(3, num2);
+				list.RemoveRange(3, extra);
 			}
 		}
 	}
@@ -344,10 +344,10 @@ public class ScreenGameover : ScreenBase
 			return;
 		}
 		string finalInput = WMMobileKeyboardInput.instance.getFinalInput();
-		string text = finalInput.Replace("_", string.Empty);
+		string initials = finalInput.Replace("_", string.Empty);
 		// Accepts exactly three characters once the padding underscores are removed. Anything else
 		// shakes the camera and leaves the entry open.
-		if (text.Length != 3 || text.Contains("_"))
+		if (initials.Length != 3 || initials.Contains("_"))
 		{
 			_shakeCamera();
 			return;
@@ -557,16 +557,16 @@ public class ScreenGameover : ScreenBase
 	/// </summary>
 	private void _resolveProgress()
 	{
-		float num = SaveManager.instance.saveData.gameData.session.scoreTotal;
-		int num2 = ConstantsApp.awardThreshold;
+		float score = SaveManager.instance.saveData.gameData.session.scoreTotal;
+		int threshold = ConstantsApp.awardThreshold;
 		if (SaveManager.instance.saveData.storyData.forceWumboziAward)
 		{
-			num2 = SaveManager.instance.saveData.gameData.session.scoreTotal;
+			threshold = SaveManager.instance.saveData.gameData.session.scoreTotal;
 		}
 		// The machine receives the threshold actually used, which may be the forced one.
-		_wumboziMachine.awardThreshold = num2;
+		_wumboziMachine.awardThreshold = threshold;
 		DeltaDNAManager.Item[] pItems = null;
-		if (num >= (float)num2)
+		if (score >= threshold)
 		{
 			SaveManager.instance.saveData.storyData.failed = false;
 			if (SaveManager.instance.saveData.storyData.checkForSpecialAwardStoryPhase())
@@ -604,43 +604,43 @@ public class ScreenGameover : ScreenBase
 	private DeltaDNAManager.Item[] _unlockItemStory()
 	{
 		CardDatabase cardDB = SaveManager.instance.saveData.cardDatabase;
-		GameInfo[] array = null;
-		DeltaDNAManager.Item[] array2 = null;
-		int num = 0;
+		GameInfo[] games = null;
+		DeltaDNAManager.Item[] items = null;
+		int count = 0;
 		if (SaveManager.instance.saveData.storyData.storyState.Equals(StoryState.Story1))
 		{
-			num = 1;
-			array2 = new DeltaDNAManager.Item[num];
-			array = cardDB.unlockGames(new string[] { "LaunchViking" });
-			for (int i = 0; i < array.Length; i++)
+			count = 1;
+			items = new DeltaDNAManager.Item[count];
+			games = cardDB.unlockGames(new string[] { "LaunchViking" });
+			for (int i = 0; i < games.Length; i++)
 			{
-				array2[i] = new DeltaDNAManager.Item(array[i], 1);
-				_wumboziMachine.addAwardInfo(array[i]);
-				SaveManager.instance.saveData.cardDatabase.newlyRewardedGames.Add(array[i]);
+				items[i] = new DeltaDNAManager.Item(games[i], 1);
+				_wumboziMachine.addAwardInfo(games[i]);
+				SaveManager.instance.saveData.cardDatabase.newlyRewardedGames.Add(games[i]);
 			}
 		}
 		else if (SaveManager.instance.saveData.storyData.storyState.Equals(StoryState.Story4))
 		{
 			// Six slots: the five unlocked games fill the first ones and the last slot is reserved
 			// for the all-star.
-			num = 6;
-			array2 = new DeltaDNAManager.Item[num];
-			array = cardDB.unlockGames(new string[] { "ScareChild", "DefeatJShrimp", "GetTickler", "RockBand", "CompleteAmulet" });
-			for (int i = 0; i < array.Length; i++)
+			count = 6;
+			items = new DeltaDNAManager.Item[count];
+			games = cardDB.unlockGames(new string[] { "ScareChild", "DefeatJShrimp", "GetTickler", "RockBand", "CompleteAmulet" });
+			for (int i = 0; i < games.Length; i++)
 			{
-				array2[i] = new DeltaDNAManager.Item(array[i], 1);
-				_wumboziMachine.addAwardInfo(array[i]);
-				SaveManager.instance.saveData.cardDatabase.newlyRewardedGames.Add(array[i]);
+				items[i] = new DeltaDNAManager.Item(games[i], 1);
+				_wumboziMachine.addAwardInfo(games[i]);
+				SaveManager.instance.saveData.cardDatabase.newlyRewardedGames.Add(games[i]);
 			}
 			IList<AllstarInfo> allStars = cardDB.getAllStars();
 			// Uses the all-star at index 4, so getAllStars must return at least five entries in
 			// this story state.
 			CardInfo cardInfo = allStars[4];
 			cardInfo.unlocked++;
-			array2[num - 1] = new DeltaDNAManager.Item(cardInfo, 1);
+			items[count - 1] = new DeltaDNAManager.Item(cardInfo, 1);
 			_wumboziMachine.addAwardInfo(cardInfo);
 		}
-		return array2;
+		return items;
 	}
 
 	private DeltaDNAManager.Item[] _unlockItem()

@@ -155,13 +155,13 @@ public class DoScrub : Game
 		}
 		// Each dirt particle uses art 1 to 4, and a repeat of the previous pick moves to the next
 		// value, wrapping 4 back to 1.
-		int num = this.loc;
+		int previous = this.loc;
 		for (int j = 0; j < this._dirt.Length; j++)
 		{
-			num = this.loc;
+			previous = this.loc;
 			this.loc = World.random.Next(4);
 			this.loc++;
-			if (this.loc == num)
+			if (this.loc == previous)
 			{
 				this.loc++;
 				if (this.loc > 4)

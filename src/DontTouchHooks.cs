@@ -73,12 +73,10 @@ public class DontTouchHooks : Game
 		{
 			for (int i = 0; i < this._marks.Length; i++)
 			{
-				Element[] marks = this._marks;
-				int num = i;
 				// Markers fall at 1.1 units per second, scaled by timeScale. If any marker drops
 				// below -VIEW_H before it is tapped, the game finishes without the win flag being
 				// set here.
-				marks[num].pos.y = marks[num].pos.y - dt * Time.timeScale * 1.1f;
+				this._marks[i].pos.y -= dt * Time.timeScale * 1.1f;
 				if (this._marks[i].pos.y < -ConstantsApp.VIEW_H)
 				{
 					this.Finish();
@@ -111,19 +109,15 @@ public class DontTouchHooks : Game
 		{
 			return;
 		}
-		WMCamera wmcamera = ViewManager.instance.worldCamera;
-		float x = pPointer.originPos.x;
-		float y = pPointer.originPos.y;
-		Vector3 position = this._rootTransform.position;
-		Vector3 vector = wmcamera.screenToWorldPoint(x, y, position.z);
-		WMRect wmrect = new WMRect(0f, 0f, 0f, 0f);
-		wmrect.width = 0.5f;
-		wmrect.height = 1f;
+		Vector3 origin = ViewManager.instance.worldCamera.screenToWorldPoint(pPointer.originPos.x, pPointer.originPos.y, this._rootTransform.position.z);
+		WMRect hitRect = new WMRect(0f, 0f, 0f, 0f);
+		hitRect.width = 0.5f;
+		hitRect.height = 1f;
 		for (int i = 0; i < this._marks.Length; i++)
 		{
-			wmrect.x = this._marks[i].pos.x - wmrect.width * 0.5f;
-			wmrect.y = this._marks[i].pos.y - wmrect.height * 0.5f;
-			if (wmrect.containsVector3(vector))
+			hitRect.x = this._marks[i].pos.x - hitRect.width * 0.5f;
+			hitRect.y = this._marks[i].pos.y - hitRect.height * 0.5f;
+			if (hitRect.containsVector3(origin))
 			{
 				this._marks[i].renderable.visible = false;
 				// A hit marker is hidden and moved off-screen, so it cannot be hit again and

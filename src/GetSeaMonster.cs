@@ -63,11 +63,9 @@ public class GetSeaMonster : Game
 		string clip = this._clip;
 		if (clip != null && (clip == "Win" || clip == "Lose"))
 		{
-			int num = this.loseLoop;
-			this.loseLoop = num + 1;
 			// The result clip must raise more than three events before the end is reported, which
 			// holds the screen for several loops.
-			if (num <= 2)
+			if (this.loseLoop++ <= 2)
 			{
 				return;
 			}

@@ -312,9 +312,9 @@ public class JumpHole : Game
     protected override void _onTransition(params object[] pParams)
     {
         // pParams[0] carries the won flag passed on by the base class.
-        bool flag = Convert.ToBoolean(pParams[0]);
+        bool won = Convert.ToBoolean(pParams[0]);
         this._tweener.stopAllTweens();
-        if (flag)
+        if (won)
         {
             this._endTimer = 4f;
             this._bg.doDelete = true;

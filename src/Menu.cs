@@ -313,10 +313,8 @@ public class Menu : AnimatedButton
         // applied.
         if (this._mainElement != null)
         {
-            Renderable renderable = this._mainElement.renderable;
-            float num = this._origScale;
-            this._mainElement.renderable.scaleY = num;
-            renderable.scaleX = num;
+            this._mainElement.renderable.scaleY = this._origScale;
+            this._mainElement.renderable.scaleX = this._origScale;
         }
     }
 

@@ -37,7 +37,7 @@ public class WMEventTracker {
 		// removed, while -= above drops only one invocation.
 		while ( a > 0 ) {
 			a-- ;
-			if ( _list[a] == pListener as WMEventDispatcher.EventDelegate )
+			if ( _list[a] == pListener )
 				_list.RemoveAt(a);
 		}
 	}
@@ -53,7 +53,7 @@ public class WMEventTracker {
 		}
 	}
 	public bool isEmpty() {
-		return _list.Count < 1 ? true : false ;
+		return _list.Count < 1 ;
 	}
 	public void dispose() {
 		int a = _list.Count;

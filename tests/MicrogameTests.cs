@@ -16,8 +16,8 @@ public class MicrogameTests
 	static readonly string[] TO_ROUND = { "wait 2", "tap 813 74", "wait 5", "tap 480 300", "wait 7" };
 
 	// pRun's save: chapter 5, the notice seen, every game a player can get unlocked, none played, only pOrder and
-	// pFiller pooled, and pOrder the newly rewarded games.
-	static void prepare(ProgramRun pRun, IEnumerable<string> pOrder, string pFiller)
+	// pFiller pooled, and pOrder the newly rewarded games; then pMore's change.
+	static void prepare(ProgramRun pRun, IEnumerable<string> pOrder, string pFiller, Action<SaveData> pMore = null)
 	{
 		pRun.prepare(StoryState.Story5, save =>
 		{
@@ -33,6 +33,7 @@ public class MicrogameTests
 				game.isPooled = true;
 				save.cardDatabase.newlyRewardedGames.Add(game);
 			}
+			if (pMore != null) pMore(save);
 		});
 	}
 
@@ -203,6 +204,24 @@ public class MicrogameTests
 	public void doingNothingWinsAndOneTouchLoses()
 	{
 		decides("DoNothing", new string[0], "DoNothing", new[] { "wait 1", "tap 480 280" });
+	}
+
+	[Fact]
+	public void aTapDuringTheGameoverTallyFillsTheMeterOnce()
+	{
+		// With today's daily reward claimed, a do-nothing round won, then rounds lost untouched until the run is over. On the
+		// gameover machine, a tap while the game score is counted into the light meter finishes that count; the daily bonus
+		// is counted after it, and the meter ends as it does without the tap.
+		Func<string, SessionData> after = pTap =>
+		{
+			ProgramRun program = new ProgramRun();
+			prepare(program, new[] { "DoNothing" }, "DunkHunk", save => save.gameData.useDaily());
+			program.runWithoutException(TO_ROUND.Concat(repeat(96, "wait 1")).Concat(new[] { "wait 1.5", pTap }).Concat(repeat(40, "wait 1")).Concat(new[] { "quit" }).ToArray());
+			return program.load().gameData.session;
+		};
+		Task<SessionData> tapped = Task.Run(() => after("tap 480 280")), untouched = Task.Run(() => after("wait 0.033"));
+		Assert.Equal(untouched.Result.meterNextLight, tapped.Result.meterNextLight);
+		Assert.InRange(tapped.Result.meterScore, untouched.Result.meterScore - 5, untouched.Result.meterScore);	// the count's last step overshoots
 	}
 
 	// Seconds into the run at which each "Name: " line was printed (at the start of the command it printed under).

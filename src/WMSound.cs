@@ -354,10 +354,7 @@ public class WMSound
     {
         foreach (string itClips in pClips)
         {
-            if (!_loadedClips.ContainsKey(itClips.Replace("_EN", "_" + LanguageManager.instance.getLanguage())))
-            {
-                _cacheClip(itClips);
-            }
+            _getClip(itClips);
         }
     }
 

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -49,6 +53,7 @@ public class SaveManager
         if (File.Exists(Application.persistentDataPath + "/saveInfo.dat") && File.Exists(Application.persistentDataPath + "/versionInfo.dat") && ConstantsDebug.CheckIfOptionSaveFeature())
         {
             var bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new SaveTypesBinder();
 
             var file = File.Open(Application.persistentDataPath + "/versionInfo.dat", FileMode.Open);
 
@@ -118,5 +123,32 @@ public class SaveManager
         save();
 
         return _saveData;
+    }
+
+    /// <summary>
+    /// The save files lie in a folder the user can write to, so a load builds only the save's own types and the
+    /// system values and collections that hold them; a file naming any other type stops the load.
+    /// </summary>
+    class SaveTypesBinder : SerializationBinder
+    {
+        static readonly Type[] SYSTEM_TYPES = { typeof(string), typeof(List<>), typeof(KeyValuePair<,>),
+            typeof(List<>).Assembly.GetType("System.Collections.Generic.GenericEqualityComparer`1") };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (!_isSaveType(type))
+                throw new SerializationException("Save: a save file may not hold " + typeName);
+            return type;
+        }
+
+        static bool _isSaveType(Type pType)
+        {
+            if (pType == null) return false;
+            if (pType.IsArray) return _isSaveType(pType.GetElementType());
+            Type definition = pType.IsGenericType ? pType.GetGenericTypeDefinition() : pType;
+            bool known = definition.Assembly == typeof(SaveData).Assembly || definition.IsPrimitive || Array.IndexOf(SYSTEM_TYPES, definition) >= 0;
+            return known && pType.GetGenericArguments().All(_isSaveType);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -186,6 +187,25 @@ public class PauseSaveTests
 		Assert.Equal(2, Regex.Matches(looks(third)[0], "^Off_IconRED", RegexOptions.Multiline).Count);
 		SaveData save = program.load();
 		Assert.True(save.gameData.isSfxMuted && save.gameData.isMusicMuted);
+	}
+
+	// Built only by a load that lets a save file name any type it holds.
+	[Serializable]
+	public class Planted
+	{
+		public static bool built;
+		[OnDeserialized] void _onBuilt(StreamingContext pContext) { built = true; }
+	}
+
+	[Fact]
+	public void aSaveFileHoldingAnotherTypeIsRefusedBeforeItIsBuilt()
+	{
+		ProgramRun program = new ProgramRun();
+		program.prepare(StoryState.Story1);
+		using (FileStream file = File.Create(Path.Combine(program.saveFolder, "versionInfo.dat")))
+			new BinaryFormatter().Serialize(file, new Planted());
+		Assert.Throws<SerializationException>(() => program.inSaveFolder(() => SaveManager.instance.load()));
+		Assert.False(Planted.built);
 	}
 
 	[Fact]

@@ -47,13 +47,13 @@ public class ScreenMainUI : ScreenBase {
 	override protected void _openScreen() {
 		// Opening turns both trays flat to 0 degrees with a bounce.
 		_tween.tween( _leftTray.renderable, 0.5f, WMTweener.tweenDict( "rotationY", 0.0f ), true, "bounceOut" );
-		_tween.tween( _rightTray.renderable, 0.5f, WMTweener.tweenDict( "rotationY", 0.0f ), true, "bounceOut" );
+		_tween.tween( _rightTray.renderable, 0.5f, WMTweener.tweenDict( "rotationY", 0.0f ), true, "bounceOut" ).onComplete( _onOpenComplete );
 	}
 	
 //-------------------------------------------------------------------------------------------------
 	override protected void _closeScreen() {
 		// Closing turns the trays back to edge-on, faster (0.2s) than they opened (0.5s).
 		_tween.tween( _leftTray.renderable, 0.2f, WMTweener.tweenDict( "rotationY", 90.0f ), true, "quad" );
-		_tween.tween( _rightTray.renderable, 0.2f, WMTweener.tweenDict( "rotationY", -90.0f ), true, "quad" );
+		_tween.tween( _rightTray.renderable, 0.2f, WMTweener.tweenDict( "rotationY", -90.0f ), true, "quad" ).onComplete( _onCloseComplete );
 	}
 }

@@ -37,9 +37,9 @@ public class WMSoundClip
         _source.Play();
 
         _disposed = false;
-        // Assigning through the property sets the normalized volume; the source ends up at pVolume
-        // squared, e.g. 0.5 gives 0.25.
-        volume = pVolume;
+        // The normalized volume starts full, so the source plays at pVolume; muting and unmuting
+        // set it to 0 and back to 1.
+        volume = 1.0f;
         _isStopped = false;
         _doForce = pForce;
     }

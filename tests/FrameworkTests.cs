@@ -164,6 +164,42 @@ public class EventTests
 	}
 }
 
+// ScreenBase: a screen that tweens itself open or closed reaches OPEN, and CLOSE, when its tweens end.
+[Collection("engine")]
+public class ScreenTests
+{
+	[Fact]
+	public void tweenedOpenAndCloseReportTheirEnd()
+	{
+		ScreenMainUI screen = new ScreenMainUI("MainUI");
+		screen.open(true);
+		for (int i = 0; i < 40; i++) screen.update(1f / 60f);
+		Assert.Equal(ScreenBase.SCREEN_STATE.OPEN, screen.state);
+		screen.close(true);
+		for (int i = 0; i < 15; i++) screen.update(1f / 60f);
+		Assert.Equal(ScreenBase.SCREEN_STATE.CLOSE, screen.state);
+		screen.dispose();
+	}
+}
+
+// WMSoundClip: a clip plays at the volume it is asked for, and muting then unmuting brings it back there.
+[Collection("engine")]
+public class SoundTests
+{
+	[Fact]
+	public void clipPlaysAtTheVolumeAskedAndUnmutesBackToIt()
+	{
+		GameObject holder = new GameObject("Sound");
+		WMSoundClip clip = new WMSoundClip(holder, new AudioClipCache(Resources.Load<AudioClip>("Sound/none"), "none"), 0.5f, false);
+		AudioSource source = holder.GetComponent<AudioSource>();
+		Assert.Equal(0.5f, source.volume);
+		clip.volume = 0;
+		clip.volume = 1;
+		Assert.Equal(0.5f, source.volume);
+		clip.dispose();
+	}
+}
+
 // The scene Host builds and Main hands to ViewManager: two cameras (size 3.8 at z -10) and the UIContent root.
 public static class Scene
 {
